@@ -1,0 +1,23 @@
+using System;
+
+using Microsoft.Xna.Framework;
+
+using MissionToDepths.Effect;
+using MissionToDepths.Action.Token.Draw;
+
+namespace MissionToDepths.Action.Token.Drop
+{
+	class Normal:Drop
+	{
+		public Normal(Vector2 pos,Vector2 v,int gravityFreeCount,Token parent)
+			:base(pos,v,gravityFreeCount,Convert.ToInt32(Constants.Dict["DROP_NORMAL_REMAIN"]),Convert.ToInt32(Constants.Dict["DROP_NORMAL_POWER"]),parent,"drop_water")
+		{}
+		/// <summary>水中に入ると速度が落ちる</summary>
+		public override void Init(Vector2 pos,Vector2 v,int gravityFreeCount,Token parent)
+		{
+			// V is scaled before base.Init, which receives the original v unchanged.
+			if(CurrentDepth>0)V*=0.4f;
+			base.Init(pos,v,gravityFreeCount,parent);
+		}
+	}
+}
