@@ -69,7 +69,7 @@ namespace MissionToDepths
             spriteBatch.End();
         }
 
-        public void SetOrder(float intensity, int frame, EventQueue queue)
+        public void SetOrder(float intensity, int frame, EventQueue queue = null)
         {
             HasOrder = true;
             Queue = queue;

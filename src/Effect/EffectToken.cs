@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MissionToDepths.Action.Token;
-using MissionToDepths.Action.Token.Character;
 using MissionToDepths.Scene;
 
 namespace MissionToDepths.Effect

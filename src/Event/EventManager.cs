@@ -207,11 +207,11 @@ namespace MissionToDepths.Event {
 				#endregion
 				#region テキストウィンドウ操作系コマンド
 				case "echo":
-					// Format: echo t|b n|other flag text. "n" selects WhitePaper and flag "1" sets
+					// Format: echo t|b n|other flag text. "n" selects Normal (else Emphasis) and flag "1" sets
 					// the boolean. The queue stays paused until the scene resumes it.
 					TextWindowType wt = line[2] == "n"
-						? TextWindowType.WhitePaper
-						: TextWindowType.Board;
+						? TextWindowType.Normal
+						: TextWindowType.Emphasis;
 					if( line[1] == "t" ) {
 						Game.CurrentScene.TextWindowTop.SetText( line[4],
 							line[3] == "1", wt );

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 
-using MissionToDepths.Interrupt;
 
 namespace MissionToDepths.Action.Token
 {

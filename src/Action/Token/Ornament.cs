@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using MissionToDepths.Draw;
 namespace MissionToDepths.Action.Token
 {
     /// <summary>

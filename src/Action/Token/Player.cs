@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
-using Xgame.Graphics.Sprites;
 using MissionToDepths.Action.Token.Draw;
 using MissionToDepths.Action.Token.Enemy;
 using MissionToDepths.Action.Token.Gimmick;
-using MissionToDepths.Action.Token.Stage;
 using MissionToDepths.Effect;
 
 namespace MissionToDepths.Action.Token

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using MissionToDepths.Action.Token.Draw;
+using Rectangle = Microsoft.Xna.Framework.Rectangle;
 using MissionToDepths.Action.Token.Gimmick;
 using MissionToDepths.Effect;
 

@@ -270,7 +270,7 @@ namespace MissionToDepths.Action.Token.Enemy
 			base.Land(plate, t1, t2);
 			if (!IsDead)
 			{
-				Game.Effects.AddLast(new EffectToken(Game, null, this, false, "stampbig2", new Vector2(0)));
+				Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "stampbig2", new Vector2(0)));
 				Game.SoundManager.PlaySE("enemyCyclopsWalk");
 			}									
 		}
@@ -297,7 +297,7 @@ namespace MissionToDepths.Action.Token.Enemy
 			SubDepth = 0.6f;
 
 			IsFlying = true;
-			Game.Effects.AddLast(new EffectToken(Game, null, this, false, "canceracid", new Vector2(0)));
+			Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "canceracid", new Vector2(0)));
 			Floor.Enemies.AddLast(new Marker(Floor,Pos,IsFacingRight,Angle));
 		}
 	}

@@ -5,7 +5,6 @@ using MissionToDepths.Scene;
 using MissionToDepths.Action.Token.Draw;
 using MissionToDepths.Action.Token.Drop;
 using MissionToDepths.Action.Token.Gimmick;
-using MissionToDepths.Action.Token.Area;
 using Microsoft.Xna.Framework;
 namespace MissionToDepths.Action.Token.Enemy
 {

@@ -201,6 +201,10 @@ namespace MissionToDepths.Action.Token.Enemy
             ParentGate = gate;
         }
 
+        public Enemy(Floor floor, Vector2 pos, String name) : this(floor, pos, name, true) { }
+
+        public Enemy(Floor floor, Vector2 pos, String name, bool isFacingRight) : this(floor, pos, name, isFacingRight, "", null) { }
+
         public virtual void SteppedByPlayer(MissionToDepths.Action.Token.Draw.Shape shape)
         {
         }
@@ -317,6 +321,51 @@ namespace MissionToDepths.Action.Token.Enemy
 
         #region "A*アルゴリズム"
         /// <summary>
+        /// 自分のいるタイルからプレイヤーのいるタイルまでの経路を探す（48pxタイル、4方向）
+        /// Returns null when the player is on the same tile, outside the map or out of reach.
+        /// </summary>
+        protected LinkedList<Direction> SolveAStar(Floor floor, Vector2 pos)
+        {
+            int[,] data = floor.MapForAStar;
+            int w = data.GetLength(1), h = data.GetLength(0);
+            int si = (int)pos.X / 48, sj = (int)pos.Y / 48;
+            int gi = (int)floor.Player.Pos.X / 48, gj = (int)floor.Player.Pos.Y / 48;
+            if (si < 0 || sj < 0 || si >= w || sj >= h || gi < 0 || gj < 0 || gi >= w || gj >= h) { return null; }
+            if (si == gi && sj == gj) { return null; }
+
+            AStar[,] Map = new AStar[w, h];
+            for (int i = 0; i < w; i++)
+            {
+                for (int j = 0; j < h; j++)
+                {
+                    Map[i, j] = new AStar(null, i, j);
+                    if (IsMapSolid(data[j, i])) { Map[i, j].State = AStarState.BLOCK; }
+                }
+            }
+
+            LinkedList<AStar> Open = new LinkedList<AStar>();
+            Map[si, sj].Heuristic = GetHeuristic(si, sj, floor);
+            Open.AddFirst(Map[si, sj]);
+            while (Open.Count > 0)
+            {
+                AStar current = Open.First.Value;
+                foreach (AStar node in Open)
+                {
+                    if (node.Score < current.Score) { current = node; }
+                }
+                Open.Remove(current);
+                current.State = AStarState.CLOSE;
+                if (current.X == gi && current.Y == gj) { return SetDirections(ref Map, gi, gj, si, sj); }
+
+                if (current.X > 0) { OpenNewNode(ref Open, ref Map, current.X - 1, current.Y, ref current, floor); }
+                if (current.X < w - 1) { OpenNewNode(ref Open, ref Map, current.X + 1, current.Y, ref current, floor); }
+                if (current.Y > 0) { OpenNewNode(ref Open, ref Map, current.X, current.Y - 1, ref current, floor); }
+                if (current.Y < h - 1) { OpenNewNode(ref Open, ref Map, current.X, current.Y + 1, ref current, floor); }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Relaxes one neighbour cell: a new cell is opened, an open cell is updated if this path
         /// scores lower, and a closed cell is reopened when a cheaper route appears. Each step
         /// costs 1.
@@ -328,7 +377,7 @@ namespace MissionToDepths.Action.Token.Enemy
             if (Map[i, j].State == AStarState.BLOCK) { return; }
             int Cost = Parent.Cost + 1;
             int Heuristic = GetHeuristic(i, j, floor);
-            if (Map[i, j].State == AStarState.NON && !ExistInOpenList(Open, i, j))
+            if (Map[i, j].State == AStarState.NONE && !ExistInOpenList(Open, i, j))
             {
                 Map[i, j].Parent = Parent;
                 Map[i, j].Cost = Cost;

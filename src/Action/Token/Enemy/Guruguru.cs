@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using MissionToDepths.Def;
 using MissionToDepths.Action.Token.Draw;
 
 using MissionToDepths.Action.Token.Drop;
-using MissionToDepths.Util;
 
 namespace MissionToDepths.Action.Token.Enemy {
     class Guruguru : Enemy {

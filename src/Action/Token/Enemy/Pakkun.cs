@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MissionToDepths.Effect;
 using Microsoft.Xna.Framework;
-using MissionToDepths.Draw;
 using MissionToDepths.Action.Token.Drop;
 using MissionToDepths.Action.Token.Draw;
 namespace MissionToDepths.Action.Token.Enemy

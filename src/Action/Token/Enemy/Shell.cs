@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using MissionToDepths.Effect;
 using MissionToDepths.Action.Token.Draw;
 using MissionToDepths.Action.Token.Drop;
-using MissionToDepths.Action.Token.Area;
 using MissionToDepths.Scene;
-using MissionToDepths.Media;
 namespace MissionToDepths.Action.Token.Enemy
 {
     /// <summary>

@@ -58,7 +58,7 @@ namespace MissionToDepths.Action.Token.Enemy
 				// Death sequence: smoke at frame 50, then alpha drops 0.02 per frame, so it is
 				// near zero by frame 100 when the token is removed.
 				count++;
-				if (count == 50) Game.Effects.AddLast(new EffectToken(Game, null, this, true, "yararekemuri", new Vector2(0, 40)));
+				if (count == 50) Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "yararekemuri", new Vector2(0, 40)));
 				if (count >= 50) Alpha -= 0.02f;
 				if (count == 100) Remove();
 

@@ -3,17 +3,10 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MissionToDepths.Scene;
-using MissionToDepths.Sound;
 using MissionToDepths.Effect;
 
 namespace MissionToDepths.Action.Token.Gimmick
 {
-    enum GateType
-    {
-        Infinite,
-        Respawn
-    }
-
     class Gate : Gimmick
     {
         Dictionary<string, string> Properties = new Dictionary<string, string>();

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 using MissionToDepths.Action.Token.Draw;
-using MissionToDepths.Util;
+using Rectangle = Microsoft.Xna.Framework.Rectangle;
 
 namespace MissionToDepths.Action.Token.Gimmick
 {
@@ -84,6 +84,11 @@ namespace MissionToDepths.Action.Token.Gimmick
 			SubDepth=0.2f;
 		}
 		
+		/// <summary>
+		/// A still water: its depth stays at depth.
+		/// </summary>
+		public Water(Floor floor,Vector2 pos,int width,bool isAcid,int depthH,int depthL):this(floor,pos,width,isAcid,depthH,depthL,1,1,1,1,"",0){}
+
 		public override void Update()
 		{
 			if(IsStarted)

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using BELTETROCommon;
 
 namespace MissionToDepths.Action.Token.Enemy.Boss
 {

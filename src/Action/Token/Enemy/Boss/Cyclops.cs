@@ -3,32 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using MissionToDepths.Action.Token.Drop;
-using MissionToDepths.Util;
 using MissionToDepths.Action.Token.Draw;
 using MissionToDepths.Effect;
 
 
 namespace MissionToDepths.Action.Token.Enemy.Boss
 {
-    //サイクロプスの状態
-    enum CyclopsState
-    {
-        Stay, //滞在
-        Walk, //歩行
-        Tackle, //タックル
-        Attack, //攻撃
-        Groan, //タックル後の目が開く１
-        Groan2, //タックル後の目が開く２     
-        Luminous, //目が光る
-        Laser //レーザー
-    }
-    //サイクロプスの気性の荒さ
-    enum LifeState
-    {
-        Calm,
-        Normal,
-        Hasty
-    }
     class Cyclops : Boss
     {
         CyclopsState mState;
