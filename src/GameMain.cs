@@ -320,7 +320,7 @@ namespace MissionToDepths
 				// The file goes into an "ss" folder relative to the working directory; the name
 				// carries the time down to hundredths of a second, so captures in the same second
 				// get different names.
-				Stream stream=File.Open("ss\\"+DateTime.Now.ToString("yyyy年MM月dd日HH時mm分ss秒ff")+".png",FileMode.OpenOrCreate,FileAccess.Write);renderTarget.SaveAsPng(stream,renderTarget.Width,renderTarget.Height);stream.Close();
+				Stream stream=File.Open("ss/"+DateTime.Now.ToString("yyyy年MM月dd日HH時mm分ss秒ff")+".png",FileMode.OpenOrCreate,FileAccess.Write);renderTarget.SaveAsPng(stream,renderTarget.Width,renderTarget.Height);stream.Close();
 				// The captured image is copied back onto the back buffer, otherwise this frame
 				// would show nothing on screen.
 				spriteBatch.Begin();spriteBatch.Draw(renderTarget,Vector2.Zero,Color.White);spriteBatch.End();

@@ -119,7 +119,7 @@ namespace MissionToDepths
 		{
 			LeftStick = new GameStick(this);
 
-			var sr = new System.IO.StreamReader("script\\keyconfig.txt");
+			var sr = new System.IO.StreamReader("script/keyconfig.txt");
 			string line;
 			// Reading stops at the first empty line; each line is "key button action", e.g. "z A
 			// Jump".

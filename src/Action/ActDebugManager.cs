@@ -140,17 +140,15 @@ namespace MissionToDepths.Action
             {
                 #region ステージ選択
                 // ステージスクリプトファイルを読み込み
-                string[] files = Directory.GetFiles(@"script\stage");
-                // Only files ending in ".tmx" are kept; each name is cut after the last backslash
-                // and loses its last four characters, so "script\stage\1-1.tmx" becomes "1-1".
+                string[] files = Directory.GetFiles("script/stage");
+                // Only files ending in ".tmx" are kept; each name loses its folder and extension,
+                // so "script/stage/1-1.tmx" becomes "1-1".
                 List<string> stages = new List<string>();
                 foreach (var f in files)
                 {
                     if (f.EndsWith(".tmx"))
                     {
-                        // The length is the full length minus the prefix up to the backslash minus
-                        // five, which is the backslash plus the four-character extension.
-                        stages.Add(f.Substring(f.LastIndexOf('\\') + 1, f.Length - f.LastIndexOf('\\') - 5));
+                        stages.Add(Path.GetFileNameWithoutExtension(f));
                     }
                 }
 

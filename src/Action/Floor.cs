@@ -263,7 +263,7 @@ namespace MissionToDepths.Action
         private void LoadScript(string floorName, string triggerID)
         {
             XmlDocument xml = new XmlDocument();
-            xml.Load("script\\stage\\" + floorName + ".tmx");
+            xml.Load("script/stage/" + floorName + ".tmx");
             XmlNodeList nodes;
 
             int w = 0, h = 0;

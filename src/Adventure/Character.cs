@@ -100,27 +100,19 @@ namespace MissionToDepths.Adventure
 
             // Each file name under Body, minus folder and extension, is the content asset name, so
             // the body indices follow the order Directory.GetFiles returns.
-            string[] bodies = Directory.GetFiles(@"Content\Adventure\Character\" + name + @"\Body");
+            string[] bodies = Directory.GetFiles("Content/Adventure/Character/" + name + "/Body");
+            Array.Sort(bodies, StringComparer.Ordinal);
             for (int i=0; i<bodies.Count(); i++) {
-                Bodies.Add(Scene.Content.Load<Texture2D>(@"Adventure\Character\" + name + @"\Body\" +
-                    bodies[i].Substring(
-                        bodies[i].LastIndexOf(@"\") + 1,
-                        bodies[i].LastIndexOf('.') - bodies[i].LastIndexOf(@"\") - 1
-                    )
-                ));
+                Bodies.Add(Scene.Content.Load<Texture2D>("Adventure/Character/" + name + "/Body/" + Path.GetFileNameWithoutExtension(bodies[i])));
             }
 
             // The Face folder is optional; with no faces, CurrentFace must stay -1 or Draw indexes
             // an empty list.
-            if (Directory.Exists(@"Content\Adventure\Character\" + name + @"\Face")) {
-                string[] faces = Directory.GetFiles(@"Content\Adventure\Character\" + name + @"\Face");
+            if (Directory.Exists("Content/Adventure/Character/" + name + "/Face")) {
+                string[] faces = Directory.GetFiles("Content/Adventure/Character/" + name + "/Face");
+                Array.Sort(faces, StringComparer.Ordinal);
                 for (int i=0; i<faces.Count(); i++) {
-                    Faces.Add(Scene.Content.Load<Texture2D>(@"Adventure\Character\" + name + @"\Face\" +
-                        faces[i].Substring(
-                            faces[i].LastIndexOf(@"\") + 1,
-                            faces[i].LastIndexOf('.') - faces[i].LastIndexOf(@"\") - 1
-                        )
-                    ));
+                    Faces.Add(Scene.Content.Load<Texture2D>("Adventure/Character/" + name + "/Face/" + Path.GetFileNameWithoutExtension(faces[i])));
                 }
             }
 

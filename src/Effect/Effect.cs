@@ -112,7 +112,7 @@ namespace MissionToDepths.Effect
         {
             // The path is relative to the working directory. Every file found is parsed as XML
             // whatever its extension, and a second call throws on duplicate keys.
-            string[] files = Directory.GetFiles("script\\effect");
+            string[] files = Directory.GetFiles("script/effect");
             foreach (string path in files)
                 LoadDefinition(path);
         }
@@ -121,7 +121,7 @@ namespace MissionToDepths.Effect
         {
             // "script\effect\kabe.xml" gives "kabe"; Replace drops every ".xml" in the name, not
             // just the suffix.
-            string name = path.Substring(path.LastIndexOf('\\') + 1, path.Length - path.LastIndexOf('\\') - 1).Replace(".xml", "");
+            string name = Path.GetFileName(path).Replace(".xml", "");
             XmlDocument doc = new XmlDocument();
             doc.Load(path);
             Definitions.Add(name, new EffectDefinition(doc));

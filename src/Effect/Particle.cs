@@ -210,12 +210,13 @@ namespace MissionToDepths.Effect
             // Every file in the folder becomes one frame, in the order GetFiles lists them, and a
             // key frame's Frame indexes this list. The path is relative to the working directory,
             // and a missing folder throws.
-            string[] paths = Directory.GetFiles("Content\\Particle\\" + texName);
+            string[] paths = Directory.GetFiles("Content/Particle/" + texName);
+            Array.Sort(paths, StringComparer.Ordinal);
             // The asset name drops the folder and the extension. Example:
             // "Content\Particle\spark\0.xnb" loads "Particle\spark\0" through the current scene's
             // ContentManager.
             for (int i = 0; i < paths.Count(); i++)
-                Textures.Add(game.CurrentScene.Content.Load<Texture2D>("Particle\\" + texName + "\\" + paths[i].Substring(paths[i].LastIndexOf("\\") + 1, paths[i].LastIndexOf('.') - paths[i].LastIndexOf("\\") - 1)));
+                Textures.Add(game.CurrentScene.Content.Load<Texture2D>("Particle/" + texName + "/" + Path.GetFileNameWithoutExtension(paths[i])));
         }
 
         public override void Update()
@@ -310,7 +311,7 @@ namespace MissionToDepths.Effect
         /// </summary>
         public static void LoadDefinitions()
         {
-            string[] paths = Directory.GetFiles("script\\particle");
+            string[] paths = Directory.GetFiles("script/particle");
             foreach (string x in paths)
                 LoadDefinition(x);
         }
@@ -319,7 +320,7 @@ namespace MissionToDepths.Effect
         {
             // The key is the file name with ".xml" removed. Example: "script\particle\spark.xml"
             // gives "spark".
-            string name = path.Substring(path.LastIndexOf('\\') + 1, path.Length - path.LastIndexOf('\\') - 1).Replace(".xml", "");
+            string name = Path.GetFileName(path).Replace(".xml", "");
 
             XmlDocument def = new XmlDocument();
             def.Load(path);

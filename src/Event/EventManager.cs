@@ -52,14 +52,13 @@ namespace MissionToDepths.Event {
 
 		private void LoadEventScripts() {
 			// Relative path, so this depends on the working directory. A missing folder throws.
-			string[] fileList = Directory.GetFiles( "script\\event" );
+			string[] fileList = Directory.GetFiles( "script/event" );
 			foreach( string fileName in fileList ) {
 				if( fileName.EndsWith( ".txt" ) ) {
 					// The key is the bare file name without its extension, e.g.
 					// script\event\ch1.txt becomes "ch1". Two files with the same key make Add
 					// throw.
-					Scripts.Add( fileName.Substring( 0, fileName.LastIndexOf( '.' ) )
-						.Substring( fileName.LastIndexOf( '\\' ) + 1 ),
+					Scripts.Add( Path.GetFileNameWithoutExtension( fileName ),
 						new EventScript( fileName ) );
 				}
 			}

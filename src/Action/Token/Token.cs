@@ -197,7 +197,7 @@ namespace MissionToDepths.Action.Token
                 // XMLロード
                 System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
                 // The path is relative to the working directory: script\motion\<name>.xml.
-                xml.Load(@"script\motion\" + name + ".xml");
+                xml.Load("script/motion/" + name + ".xml");
 
                 // 囲い矩形の定義
                 System.Xml.XmlNode solidNode = xml.SelectNodes("/define/group/solid")[0];

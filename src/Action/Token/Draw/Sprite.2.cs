@@ -330,7 +330,8 @@ namespace MissionToDepths.Action.Token.Draw
 				// Every file in the texture folder becomes one frame texture. The index in this
 				// list is what an anime frame's "suf" selects, so the order Directory.GetFiles
 				// returns matters.
-				string[] filenames = Directory.GetFiles("Content\\" + textureName);
+				string[] filenames = Directory.GetFiles("Content/" + textureName);
+				Array.Sort(filenames, StringComparer.Ordinal);
 
 				for(int i = 0; i < filenames.Count(); i++)
 				{
@@ -339,11 +340,11 @@ namespace MissionToDepths.Action.Token.Draw
 						// The content name is the folder plus the file name without extension.
 						// Player textures go through the scene's content manager, and all others
 						// through the floor's.
-						Textures.Add(ParentToken.Scene.Content.Load<Texture2D>(textureName + "\\" + filenames[i].Substring(filenames[i].LastIndexOf("\\") + 1, filenames[i].LastIndexOf('.') - filenames[i].LastIndexOf("\\") - 1)));
+						Textures.Add(ParentToken.Scene.Content.Load<Texture2D>(textureName + "/" + Path.GetFileNameWithoutExtension(filenames[i])));
 					}
 					else
 					{
-						Textures.Add(ParentToken.Floor.Content.Load<Texture2D>(textureName + "\\" + filenames[i].Substring(filenames[i].LastIndexOf("\\") + 1, filenames[i].LastIndexOf('.') - filenames[i].LastIndexOf("\\") - 1)));
+						Textures.Add(ParentToken.Floor.Content.Load<Texture2D>(textureName + "/" + Path.GetFileNameWithoutExtension(filenames[i])));
 					}
 				}
 			}
