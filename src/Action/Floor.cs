@@ -1407,8 +1407,8 @@ namespace MissionToDepths.Action
                 {
                     if (CollisionTrigger(Player, trigger))
                     {
-                        // A trigger with no floor name only wakes disabled enemies carrying the
-                        // same ID.
+                        // A trigger with no floor name only wakes disabled enemies and still
+                        // waters carrying the same ID.
                         if (trigger.FloorScriptName == "")
                         {
                             //isEnabledなのは、前提としてトリガがActiveなのでtrueなのでenableにはならない
@@ -1417,6 +1417,14 @@ namespace MissionToDepths.Action
                                 if (!(enemy.IsEnabled) && enemy.TriggerID == trigger.ID)
                                 {
                                     enemy.Enable();
+                                }
+                            }
+                            // A water given the same ID starts moving.
+                            foreach (Gimmick gimmick in Gimmicks)
+                            {
+                                if (gimmick is Water && gimmick.TriggerID == trigger.ID)
+                                {
+                                    (gimmick as Water).StartUpdate();
                                 }
                             }
                         }
