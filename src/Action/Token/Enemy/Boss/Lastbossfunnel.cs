@@ -514,12 +514,13 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                     //かといって、水上で爆発しても絵がみっともないし・・・
                     Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "smallexplode2", new Vector2(0f, 40f)));
                 }
-                // NextGoodItem is called twice; if it advances a sequence, the shot changer gets a
-                // different item than was checked.
-                if (Owner.NextGoodItem() == "heart")
+                // NextGoodItem draws a new random item on every call, so it is asked once and the
+                // checked item is the one dropped.
+                string item = Owner.NextGoodItem();
+                if (item == "heart")
                 { Floor.Items.AddLast(new Heal(Floor, new Vector2(Pos.X, Pos.Y + 25f))); }
                 else
-                { Floor.Items.AddLast(new ShotChanger(Floor, new Vector2(Pos.X, Pos.Y + 25f), Owner.NextGoodItem())); }
+                { Floor.Items.AddLast(new ShotChanger(Floor, new Vector2(Pos.X, Pos.Y + 25f), item)); }
                 Game.SoundManager.PlaySE("enemyFlatStepped");
                 Remove();
             }
