@@ -23,6 +23,7 @@ namespace MissionToDepths.Action.Token.Drop
 
         // ダメージ
         private int mPower;
+        const int MaxPower = 9999;
 
         public Token ParentToken
         {
@@ -30,9 +31,12 @@ namespace MissionToDepths.Action.Token.Drop
             private set { mParentToken = value; }
         }
 
+        /// <summary>
+        /// While debug key Y (攻撃力最大) is on, every drop hits with MaxPower, enough to beat any enemy at once.
+        /// </summary>
         public int Power
         {
-            get { return mPower; }
+            get { return (Floor.Scene.ActDebugManager != null && Floor.Scene.ActDebugManager.InfinitePower) ? MaxPower : mPower; }
             private set { mPower = value; }
         }
 
