@@ -844,9 +844,10 @@ namespace MissionToDepths.Action.Token
                 // on top.
                 spriteBatch.Begin();
                 // The arm is rotated to the aim angle around a pivot that differs with facing,
-                // because the flipped texture is not symmetric.
+                // because the flipped texture is not symmetric. The flipped arm already points
+                // left, so facing left it turns by the aim angle less a half turn.
                 spriteBatch.Draw(playerArm, Pos - this.Floor.Camera.DrawBase, null, Color.White,
-                          (float)Math.Atan2((double)armCordination.Y, (double)armCordination.X),
+                          (float)Math.Atan2((double)armCordination.Y, (double)armCordination.X) - (IsFacingRight ? 0 : (float)Math.PI),
                           centerPos,
                           1.0f, effect, 0.0f);
                 if (ShotType == ShotType.Snipe)
