@@ -473,7 +473,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                         Jump(new Vector2(0, -0.1f));
                         SetToFlyState();
                         Game.SoundManager.PlaySE("enemyCyclopsLaser");
-                        Game.Effects.AddLast(new MissionToDepths.Effect.Effect(Game, null, this, false, "lastbossfly", Pos + new Vector2(0, 33)));
+                        Game.Effects.AddLast(new MissionToDepths.Effect.Effect(Game, null, this, false, "lastbossfly", new Vector2(0, 33)));
                     }
                     if (Lifestate == 2 && Life < 2.1 * MaxLife / 4)
                     {
