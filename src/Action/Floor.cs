@@ -1469,7 +1469,7 @@ namespace MissionToDepths.Action
                 Vector2 vertex1 = enemy1.Pos
                     + new Vector2((float)(enemy1.Width * Math.Cos(enemy1.Angle)), (float)(enemy1.Width * Math.Sin(enemy1.Angle)));
                 Vector2 vertex4 = enemy1.Pos
-                    + new Vector2((float)(-enemy1.Height * Math.Sin(enemy1.Angle)), (float)(enemy1.Width * Math.Cos(enemy1.Angle)));
+                    + new Vector2((float)(-enemy1.Height * Math.Sin(enemy1.Angle)), (float)(enemy1.Height * Math.Cos(enemy1.Angle)));
                 Vector2 center = (vertex1 + vertex4) / 2;
 
                 // For an enemy facing left, the center is mirrored about the rectangle's origin to

@@ -106,14 +106,14 @@ namespace MissionToDepths.Action.Token.Draw
             Vector2 closestPos = c;
 
             // 座標Xが右側にはみ出ている
-            if (c.X > vec * (rect.Pos.X + vec * rect.Width))
+            if (vec * c.X > vec * (rect.Pos.X + vec * rect.Width))
             {
                 // Clamp to the nearest edge on X; with a left-facing rectangle the comparisons are
                 // multiplied by vec, so both branches depend on it.
                 closestPos.X = rect.Pos.X + vec * rect.Width;
             }
             // 座標Xが左側にはみ出ている
-            else if (c.X < vec * rect.Pos.X)
+            else if (vec * c.X < vec * rect.Pos.X)
             {
                 closestPos.X = rect.Pos.X;
             }

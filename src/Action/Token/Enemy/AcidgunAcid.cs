@@ -29,7 +29,7 @@ namespace MissionToDepths.Action.Token.Enemy
             if (IsDead)
             {
                 // A dead shot loses 0.05 alpha per frame before removal.
-                if ((Alpha -= 0.05f) == 0)
+                if ((Alpha -= 0.05f) <= 0)
                 {
                     Remove();
                 }

@@ -139,9 +139,10 @@ namespace MissionToDepths.Action.Token.Enemy
                             Game.SoundManager.PlaySE("playerAcid");
                         }
                         // The tongue gets the current theta, so it points where the player was on
-                        // the firing frame.
-                        Floor.Enemies.AddLast(new Shellattack(Floor, Pos, this));
+                        // the firing frame. It goes in before the attack so that it still sees
+                        // attackdest before Shellattack clears it.
                         Floor.Enemies.AddLast(new Shelltongue(Floor, Pos, this, theta));
+                        Floor.Enemies.AddLast(new Shellattack(Floor, Pos, this));
                         count = 0;
                         count2 = 1;
                         
