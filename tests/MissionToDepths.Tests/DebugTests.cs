@@ -20,6 +20,7 @@ namespace MissionToDepths.Tests
             string[] floors = Directory.GetFiles("script/stage").Where(f => f.EndsWith(".tmx")).Select(Path.GetFileNameWithoutExtension).ToArray();
             Assert.True(floors.Length > 1);
             game.Enter(g => new SceneAction(g, "1-1-1"), "stage1");
+            game.Press(Keys.Space);
             game.Press(Keys.J);
             game.Press(Keys.Down);
             game.Press(Keys.Enter);
