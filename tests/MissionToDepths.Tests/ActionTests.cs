@@ -74,8 +74,8 @@ namespace MissionToDepths.Tests
             Place(1760, 392);
             Floor before = game.Run(g => CurrentFloor(g));
             game.Hold(Keys.Right, true);
-            game.WaitFor(g => CurrentFloor(g).FloorName == "1-1-2");
-            game.Hold(Keys.Right, false);
+            // Right is let go on the frame the new floor arrives, so the player stays where it was put.
+            game.WaitFor(g => CurrentFloor(g).FloorName == "1-1-2" && GameFixture.HeldKeys.Remove(Keys.Right));
             Landed();
             game.Run(g =>
             {

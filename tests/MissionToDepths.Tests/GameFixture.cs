@@ -121,7 +121,8 @@ namespace MissionToDepths.Tests
             throw new MissingFieldException(owner.GetType().Name, field);
         }
 
-        static List<Keys> HeldKeys
+        /// <summary>The keys MonoGame reads as held; change it only on the game thread.</summary>
+        internal static List<Keys> HeldKeys
         {
             get { return (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
         }
