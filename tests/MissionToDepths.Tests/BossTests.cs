@@ -1,0 +1,82 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using MissionToDepths.Action;
+using MissionToDepths.Action.Token;
+using MissionToDepths.Action.Token.Enemy;
+using MissionToDepths.Action.Token.Enemy.Boss;
+using MissionToDepths.Scene;
+using Xunit;
+
+namespace MissionToDepths.Tests
+{
+    /// <summary>Each stage's boss floor, from the boss's dialogue to the scene after its defeat.</summary>
+    [Collection("Game")]
+    public class BossTests
+    {
+        readonly GameFixture game;
+        public BossTests(GameFixture game) { this.game = game; }
+
+        SceneAction Scene(GameMain g) { return (SceneAction)g.CurrentScene; }
+        bool Talking(GameMain g) { return GameFixture.Private<bool>(Scene(g), "IsAdventureMode"); }
+        BossGauge Gauge(GameMain g) { return GameFixture.Private<BossGauge>(Scene(g).CurrentFloor, "bossGauge"); }
+        string Script(GameMain g) { return GameFixture.Private<string>(g.EventManager, "mCurrentScriptName"); }
+
+        /// <summary>
+        /// Enters a boss floor, walks the player near the boss so its BOSS line plays, takes the boss's
+        /// whole life through its own damage path and waits for the scene after its death.
+        /// </summary>
+        void Defeat(string floor, string script, string closing)
+        {
+            game.Enter(g => new SceneAction(g, floor), script);
+            game.Press(Keys.Space);
+            game.WaitFor(g => !Talking(g));
+            Boss boss = game.Run(g => Scene(g).CurrentFloor.Enemies.OfType<Boss>().Single());
+            Assert.Same(boss, game.Run(g => Gauge(g).Boss));
+            Assert.True(game.Run(g => (Scene(g).Player.Pos - boss.Pos).Length() > 600));
+
+            game.Run(g => Scene(g).Player.EnterFloor(Scene(g).CurrentFloor, boss.Pos - new Vector2(400, 0)));
+            game.WaitFor(g => Talking(g), 120);
+            game.Press(Keys.Z);
+            game.WaitFor(g => !Talking(g));
+
+            game.Run(g => typeof(Enemy).GetMethod("Damage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(boss, new object[] { boss.MaxLife }));
+            Assert.Null(game.Run(g => Gauge(g)));
+            game.WaitFor(g => g.CurrentScene is SceneAdventure, 1000);
+            Assert.Equal(closing, game.Run(g => Script(g)));
+        }
+
+        [Fact]
+        public void CyclopsClearsStageOneAndItsSelectReachesStageTwo()
+        {
+            File.WriteAllText("data.sav", "0\n");
+            Defeat("1-B", "stage1", "stage1_adv_out");
+            game.Press(Keys.Space);
+            game.WaitFor(g => g.CurrentScene is SceneSelect, 120);
+            game.Press(Keys.Down);
+            Assert.Equal(1, game.Run(g => GameFixture.Private<int>(g.CurrentScene, "mPointingStage")));
+            game.Press(Keys.Z);
+            game.WaitFor(g => g.CurrentScene is SceneAdventure, 120);
+            Assert.Equal("stage2_adv_in", game.Run(g => Script(g)));
+        }
+
+        [Fact]
+        public void ZakuClearsStageTwo()
+        {
+            Defeat("2-B", "stage2", "stage2_adv_out");
+        }
+
+        [Fact]
+        public void LastbossLeadsToTheEndingWhichReturnsToTheOpening()
+        {
+            Defeat("3-B", "stage3", "stage3_adv_out");
+            game.Press(Keys.Space);
+            game.WaitFor(g => g.CurrentScene is SceneED, 120);
+            Assert.Equal("ENDING", game.Run(g => Script(g)));
+            game.WaitFor(g => GameFixture.Private<EndingSpaceship>(g.CurrentScene, "SpaceShip") != null, 60);
+            game.WaitFor(g => g.CurrentScene is SceneOP, 400);
+        }
+    }
+}
