@@ -1079,7 +1079,7 @@ namespace MissionToDepths.Action
             {
                 pToV1 = walker.Pos
                     + new Vector2(walker.Rect.X, 0) - walker.V
-                    - (plate.Start + new Vector2(0, walker.Rect.Y));
+                    - (plate.Start - new Vector2(0, walker.Rect.Y + walker.Rect.Height));
                 pToV2 = plate.Vec + new Vector2(0, walker.Rect.Height);
             }
             else

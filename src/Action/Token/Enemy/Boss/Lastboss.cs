@@ -296,9 +296,9 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 }
                 else
                 {
-                    // Reverses at x 768 and 2400. That band is wider than the chase clamp, so
-                    // after a turn the boss leaves the edge before it checks again.
-                    if((Pos.X < 768)||(2400 < Pos.X)){
+                    // Reverses at x 768 and 2400 when heading further out (facing right moves
+                    // it left here), so a boss that starts outside the band comes back in.
+                    if((Pos.X < 768 && IsFacingRight)||(2400 < Pos.X && !IsFacingRight)){
                         Turn(!IsFacingRight);
                     }
                     V = new Vector2(IsFacingRight ? -Constants.Dict["ENEMY_LASTBOSS_FLYVELOCITYHIGR"] : Constants.Dict["ENEMY_LASTBOSS_FLYVELOCITYHIGR"], 0);
