@@ -195,19 +195,23 @@ namespace MissionToDepths.Action
                 }
                 if (IsKeyClicked(Keys.Right, current))
                 {
-                    // Right moves one column. On overflow it subtracts Count - 1 instead of Count,
-                    // so with 10 stages and lineMax 8, cursor 5 goes to 13 and then to 4.
+                    // Right moves one column. Past the last item it goes back to the same row of
+                    // the first column, so with 10 stages and lineMax 8, cursor 5 goes to 13 and
+                    // then to 5.
                     StageSelectCursor += lineMax;
                     if (StageSelectCursor > stages.Count - 1)
-                        StageSelectCursor -= stages.Count - 1;
+                        StageSelectCursor %= lineMax;
                 }
                 if (IsKeyClicked(Keys.Left, current))
                 {
-                    // Left moves one column back. On underflow it adds Count - 1, so with 10
-                    // stages, cursor 2 goes to -6 and then to 3.
+                    // Left moves one column back. On underflow it goes to the same row of the
+                    // last column that has it, so with 10 stages, cursor 1 goes to -7 and then
+                    // to 9, and cursor 2 stays at 2.
                     StageSelectCursor -= lineMax;
                     if (StageSelectCursor < 0)
-                        StageSelectCursor += stages.Count - 1;
+                        StageSelectCursor += lineMax * ((stages.Count - 1) / lineMax + 1);
+                    if (StageSelectCursor > stages.Count - 1)
+                        StageSelectCursor -= lineMax;
                 }
                 #endregion
             }

@@ -122,7 +122,9 @@ namespace MissionToDepths.Action
             c3 = Freq * Math.Sqrt(1 - Damp * Damp);
             c4 = Math.PI / 2;
 
-            // Kept so that Update can stop it when the shake ends and pause can pause it.
+            // Kept so that Update can stop it when the shake ends and pause can pause it. A shake
+            // still running gives up its cue first.
+            if (LoopSECue != null) LoopSECue.Stop(AudioStopOptions.Immediate);
             LoopSECue = Game.SoundManager.PlayAndGetSE("actCamShake");
         }
 

@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using MissionToDepths.Action;
 using MissionToDepths.Action.Token;
 using MissionToDepths.Action.Token.Gimmick;
 using MissionToDepths.Action.Token.Item;
+using MissionToDepths.Action.Token.Drop;
 using MissionToDepths.Scene;
 using Xunit;
 
@@ -136,6 +138,47 @@ namespace MissionToDepths.Tests
                 Assert.False(p.IsDead);
                 // The floor is the restart floor, so the player stands at its MidPoint.
                 Assert.Equal(216, p.Pos.X, 1);
+            });
+        }
+
+        [Fact]
+        public void ShotsFiredUnderWaterAreSlowedAndOnesAboveAreNot()
+        {
+            Start("1-1-1");
+            game.Run(g =>
+            {
+                Floor f = CurrentFloor(g);
+                Water water = f.Gimmicks.OfType<Water>().Single();
+                Vector2 under = water.Pos + new Vector2(120, -20), above = water.Pos + new Vector2(120, -200);
+                foreach (DropType type in new[] { DropType.Normal, DropType.Spread, DropType.Snipe, DropType.Shower })
+                {
+                    f.DropFactory.CreateDrop(type, under, new Vector2(10, 0), 0, Player(g));
+                    Assert.Equal(4, f.Drops.Last.Value.V.X, 3);
+                    f.DropFactory.CreateDrop(type, above, new Vector2(10, 0), 0, Player(g));
+                    Assert.Equal(10, f.Drops.Last.Value.V.X, 3);
+                }
+            });
+        }
+
+        /// <summary>Sound instances MonoGame is playing; a cue's state is shared by every cue of its name, so it can't tell.</summary>
+        static int PlayingSounds()
+        {
+            System.Reflection.FieldInfo field = typeof(SoundEffect).Assembly.GetType("Microsoft.Xna.Framework.Audio.SoundEffectInstancePool")
+                .GetField("_playingInstances", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            return ((System.Collections.Generic.List<SoundEffectInstance>)field.GetValue(null)).Count(i => i.State == SoundState.Playing);
+        }
+
+        [Fact]
+        public void ANewShakeStopsTheSoundOfTheShakeBeforeIt()
+        {
+            Start("1-1-1");
+            game.Run(g =>
+            {
+                Camera camera = CurrentFloor(g).Camera;
+                int before = PlayingSounds();
+                camera.StartShaking(10, 0.5f, 0, 3);
+                camera.StartShaking(10, 0.5f, 0, 3);
+                Assert.Equal(before + 1, PlayingSounds());
             });
         }
     }

@@ -83,16 +83,17 @@ namespace MissionToDepths.Action.Token.Draw
         {
             // 中心位置を求める
             Vector2 center = circle.Pos - rect.Pos;
-            // Rotates the circle centre by -Angle around rect.Pos, putting it in the rectangle's
-            // unrotated frame before the axis tests.
-            Vector2 c = new Vector2(
-                (center.X * (float)Math.Cos(-rect.Angle) - center.Y * (float)Math.Sin(-rect.Angle)),
-                (center.X * (float)Math.Sin(-rect.Angle) + center.Y * (float)Math.Cos(-rect.Angle))
-            ) + rect.Pos;
-            
             // When facing left the rectangle extends leftwards from Pos, so Width is applied with
             // vec = -1.
             int vec = rect.Parent.ParentToken.IsFacingRight?1:-1;
+            // Rotates the circle centre by -vec * Angle around rect.Pos (a mirrored rectangle is
+            // turned the other way), putting it in the rectangle's unrotated frame before the
+            // axis tests.
+            Vector2 c = new Vector2(
+                (center.X * (float)Math.Cos(-vec * rect.Angle) - center.Y * (float)Math.Sin(-vec * rect.Angle)),
+                (center.X * (float)Math.Sin(-vec * rect.Angle) + center.Y * (float)Math.Cos(-vec * rect.Angle))
+            ) + rect.Pos;
+            
 
             // 矩形の内部にいる場合
             if ((c.X - rect.Pos.X) * (c.X - (rect.Pos.X + vec * rect.Width)) < 0 && (c.Y - rect.Pos.Y) * (c.Y - (rect.Pos.Y + rect.Height)) < 0)

@@ -94,9 +94,9 @@ namespace MissionToDepths.Action.Token.Draw
 				
 				if(keyframes.Count <= 1) return 1;
 
-				// Divides by the last key time, not by the cycle length used above. A last key at
-				// time 0 with two or more keys would divide by zero.
-				return MotionCounter / keyframes[keyframes.Count - 1].Time;
+				// Counts whole cycles of the same length as above; a cycle is complete on its last
+				// tick, so a finished motion rests on its last key.
+				return (MotionCounter + 1) / (keyframes[keyframes.Count - 1].Time + 1);
 			}
 		}
 
@@ -715,6 +715,8 @@ namespace MissionToDepths.Action.Token.Draw
 
 		public void AddSprite(List<Sprite> list)
 		{
+			if(!IsEnabled) return;
+
 			list.Add(this);
 
 			foreach(Sprite sprite in Sprites)
@@ -725,11 +727,14 @@ namespace MissionToDepths.Action.Token.Draw
 
 		public void SpriteDraw(SpriteBatch spriteBatch, float depth, float alpha)
 		{
-			if(!IsEnabled || Textures.Count == 0) return;
+			if(!IsEnabled) return;
 
 			// Pose and frame are interpolated at draw time from the counters advanced in Update.
+			// A sprite with no texture still takes its pose, which its children follow.
 			ProcessMotionInDraw();
 			ProcessAnimeInDraw();
+
+			if(Textures.Count == 0) return;
 
 			SpriteEffects flip = ParentToken.IsFacingRight ? SpriteEffects.None : SpriteEffects.FlipHorizontally;
 			int direction = ParentToken.IsFacingRight ? 1 : -1;
@@ -969,11 +974,12 @@ namespace MissionToDepths.Action.Token.Draw
 			// or this throws.
 			if(Textures.Count == 0) return Sprites[0].IsInsideWindow();
 
-			Vector2 Start = ParentToken.Pos + RelativePos - TextureOrigin;
+			// The drawn position, with the parents' offsets and the parallax scaling of SpriteDraw.
+			Vector2 Start = (Pos - (Floor.Camera.DrawBase + new Vector2(400, 300))) * (1 - ParentToken.Depth) + Floor.Camera.DrawBase + new Vector2(400, 300) - TextureOrigin;
 			Vector2 Size = new Vector2(Textures[0].Width, Textures[0].Height);
 
-			// Overlap test against an 800x600 view starting at the camera's DrawBase. It uses the
-			// token position plus the raw relative offset, ignoring rotation and flip.
+			// Overlap test against an 800x600 view starting at the camera's DrawBase. It ignores
+			// the sprite's own rotation and flip.
 			return Floor.Camera.DrawBase.X < Start.X + Size.X && Floor.Camera.DrawBase.X + 800 > Start.X && Floor.Camera.DrawBase.Y < Start.Y + Size.Y && Floor.Camera.DrawBase.Y + 600 > Start.Y;
 		}
 	}

@@ -15,9 +15,9 @@ namespace MissionToDepths.Action.Token.Drop
 		/// <summary>水中に入ると速度が落ちる</summary>
 		public override void Init(Vector2 pos,Vector2 v,int gravityFreeCount,Token parent)
 		{
-			// V is scaled before base.Init, which receives the original v unchanged.
-			if(CurrentDepth>0)V*=0.4f;
+			// base.Init sets Pos and V first, so the depth and the cut apply to the new shot.
 			base.Init(pos,v,gravityFreeCount,parent);
+			if(CurrentDepth>0)V*=0.4f;
 		}
 	}
 }

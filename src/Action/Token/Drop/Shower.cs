@@ -21,15 +21,13 @@ namespace MissionToDepths.Action.Token.Drop
         public override void Init(Vector2 pos, Vector2 v, int gravityFreeCount, Token parent)
         {
 
-            // This runs from the base constructor, before base.Init sets Pos and V, so
-            // CurrentDepth and V here refer to the old state; on reuse, V is overwritten
-            // immediately by base.Init.
+            // base.Init sets Pos and V first, so CurrentDepth and V here are the new shot's.
+            base.Init(pos, v, gravityFreeCount, parent);
+
             if (CurrentDepth > 0)
             {
                 V *= 0.4f;
             }
-
-            base.Init(pos, v, gravityFreeCount, parent);
         }
     }
 }

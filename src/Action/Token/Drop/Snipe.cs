@@ -29,11 +29,11 @@ namespace MissionToDepths.Action.Token.Drop
         /// <param name="parent">持ち主のインスタンス</param>
         public override void Init(Vector2 pos, Vector2 v, int gravityFreeCount, Token parent)
         {
-            //奈落に撃つと減速
-            if (CurrentDepth > 0) V *= 0.4f;
-            // Only speed already present in V is scaled by this step. Example: at depth above
-            // zero, a speed of 10 becomes 4.
+            // base.Init sets Pos and V first, so the depth is read at the new position.
             base.Init(pos, v, gravityFreeCount, parent);
+            //奈落に撃つと減速
+            // Example: at depth above zero, a speed of 10 becomes 4.
+            if (CurrentDepth > 0) V *= 0.4f;
         }
         /// <summary>
         /// 何かに接触したときの動作

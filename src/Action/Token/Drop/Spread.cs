@@ -21,11 +21,10 @@ namespace MissionToDepths.Action.Token.Drop
 
         public override void Init(Vector2 pos, Vector2 v, int gravityFreeCount, Token parent)
         {
-            // Scales V before base.Init, so this depends on V still holding its previous value at
-            // that point.
+            // base.Init sets Pos and V first, so the cut applies to the new shot's speed.
+            base.Init(pos, v, gravityFreeCount, parent);
             if (CurrentDepth > 0)
                 V *= 0.4f;
-            base.Init(pos, v, gravityFreeCount, parent);
         }
     }
 }

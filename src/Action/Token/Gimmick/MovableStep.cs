@@ -184,11 +184,11 @@ namespace MissionToDepths.Action.Token.Gimmick {
 			// pieces between; the right cap only matches when Length is a whole multiple of 48.
 			for ( int x = 0 ; x < Plate.Length / 48f ; x++ ) {
 				if ( x == 0 )
-					spriteBatch.Draw(StepTextures[add + 1], new Vector2((int)Plate.Start.X + 48 * x, (int)Plate.Start.Y - 1) - Floor.Camera.DrawBase, Color.White);
+					spriteBatch.Draw(StepTextures[add], new Vector2((int)Plate.Start.X + 48 * x, (int)Plate.Start.Y - 1) - Floor.Camera.DrawBase, Color.White);
 				else if ( x == Plate.Length / 48f - 1 )
 					spriteBatch.Draw(StepTextures[add + 2], new Vector2((int)Plate.Start.X + 48 * x, (int)Plate.Start.Y - 1) - Floor.Camera.DrawBase, Color.White);
 				else
-					spriteBatch.Draw(StepTextures[add], new Vector2((int)Plate.Start.X + 48 * x, (int)Plate.Start.Y - 1) - Floor.Camera.DrawBase, Color.White);
+					spriteBatch.Draw(StepTextures[add + 1], new Vector2((int)Plate.Start.X + 48 * x, (int)Plate.Start.Y - 1) - Floor.Camera.DrawBase, Color.White);
 			}
 			spriteBatch.End();
 			#endregion

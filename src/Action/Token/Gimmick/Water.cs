@@ -133,12 +133,13 @@ namespace MissionToDepths.Action.Token.Gimmick
 			int remainWW=Width-remainW-Textures[0].Width*countW;
 			// 縦に
 			int remainH=Textures[0].Height-(int)WaterPos.Y;
-			int countH=(CurrentDepth-remainH)/Textures[0].Height;
+			// Water shallower than the first row draws that row cut to its depth, and no others.
+			int countH=CurrentDepth<remainH?-1:(CurrentDepth-remainH)/Textures[0].Height;
 			int remainHH=CurrentDepth-remainH-Textures[0].Height*countH;
 
 			for(int j=0;j<countH+2;j++)
 			{
-				if(j==0){r.Y=Textures[0].Height-remainH;r.Height=remainH;}
+				if(j==0){r.Y=Textures[0].Height-remainH;r.Height=Math.Min(remainH,CurrentDepth);}
 				else if(j==countH+1){r.Height=remainHH;}
 
 				for(int i=0;i<countW+2;i++)
