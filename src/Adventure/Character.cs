@@ -207,8 +207,9 @@ namespace MissionToDepths.Adventure
         }
 
         public void ShakeStop() {
-            // Keeps the current phase and lets the cycle finish once; a ShakeSpan of 0 throws
-            // here.
+            // Keeps the current phase and lets the cycle finish once; with no shake running there
+            // is nothing to stop.
+            if (ShakeLoopNum == 0) return;
             ShakeTimer %= ShakeSpan;
             ShakeLoopNum = 1;
         }

@@ -222,12 +222,13 @@ namespace MissionToDepths.Effect
                     key.Create(Game, this);
             }
             this.Counter++;
-            // Infinite loops jump back to LoopStart after LoopEnd. A finite effect dies after its
+            // Infinite loops jump back to LoopStart on reaching LoopEnd, which ActualCounter maps to
+            // LoopStart anyway, so each loop fires its keyframes once. A finite effect dies after its
             // loops plus the tail past LoopEnd. LoopStart 10, LoopEnd 30, LoopNum 2 and EndTime 40
             // give a limit of 60, and keyframes at time 40 still fire.
             if (Definitions[Name].LoopNum == -1)//無限ループ中
             {
-                if (Counter > Definitions[Name].LoopEnd)
+                if (Counter >= Definitions[Name].LoopEnd)
                     Counter = Definitions[Name].LoopStart;
             }
             else//有限ループ中 or ループ終了

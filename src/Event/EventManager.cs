@@ -124,12 +124,13 @@ namespace MissionToDepths.Event {
 					queue.Pause();
 					return false;
 				case "loadevent":
-					// Pending creations are dropped and every live queue is marked dead, so only
-					// the new script's INIT survives.
+					// Pending creations are dropped and every live queue is marked dead and paused,
+					// so none runs on against the new script and only its INIT survives.
 					DeadList.Clear();
 					CreateList.Clear();
 					foreach( EventQueue q in Queues ) {
 						DeadList.Enqueue( q );
+						q.Pause();
 					}
 					CurrentScriptName = line[1];
 					SetQueue( "INIT" );
@@ -336,7 +337,7 @@ namespace MissionToDepths.Event {
 						}
 						( Game.CurrentScene as SceneAdventure ).FarLight.SetOrder(
 							Convert.ToSingle( line[1] ),
-							Convert.ToInt32( line[2] ), queue );
+							Convert.ToInt32( line[2] ), paused );
 					} else {
 						( Game.CurrentScene as SceneAdventure ).FarLight.SetIntensity(
 							Convert.ToSingle( line[1] ) );
