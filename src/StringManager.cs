@@ -26,15 +26,18 @@ namespace MissionToDepths {
 		}
 
 		/// <summary>
-		/// Strings are queued each frame and consumed here, so each entry is drawn once only.
+		/// Strings are queued each frame and consumed here, so each entry is drawn once only;
+		/// while the text is not shown they are dropped.
 		/// </summary>
 		public void Draw() {
 			if( !Game.IsDebugMode ) {
+				Queues.Clear();
 				return;
 			}
 			// With no debug manager the text is shown; with one, its VisibleText flag decides.
 			if( Game.CurrentScene.ActDebugManager != null &&
 				!Game.CurrentScene.ActDebugManager.VisibleText ) {
+				Queues.Clear();
 				return;
 			}
 			spriteBatch.Begin();

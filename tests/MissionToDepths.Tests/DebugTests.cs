@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework.Audio;
@@ -52,6 +53,20 @@ namespace MissionToDepths.Tests
                 Assert.True(se.IsPlaying);
                 se.Stop(AudioStopOptions.Immediate);
             });
+        }
+
+        [Fact]
+        public void HiddenDebugTextIsDroppedEachFrame()
+        {
+            game.Enter(g => new SceneAction(g, "1-1-1"), "stage1");
+            game.Press(Keys.Space);
+            game.Press(Keys.E);
+            Func<int> queued = () => game.Run(g => GameFixture.Private<ICollection>(g.StringManager, "Queues").Count);
+            int before = queued();
+            game.Frames(30);
+            int after = queued();
+            game.Press(Keys.E);
+            Assert.Equal(before, after);
         }
     }
 }
