@@ -96,10 +96,10 @@ namespace MissionToDepths
 		public GameKeys Left = new GameKeys(Keys.Left,Buttons.DPadLeft);
 		public GameKeys Right = new GameKeys(Keys.Right , Buttons.DPadRight);
 
-		public GameKeys Jump;
-		public GameKeys Weapon;
-		public GameKeys Lock;
-		public GameKeys Dash;
+		public GameKeys Jump = new GameKeys(Keys.Z, Buttons.A);
+		public GameKeys Weapon = new GameKeys(Keys.X, Buttons.B);
+		public GameKeys Lock = new GameKeys(Keys.C, Buttons.LeftShoulder);
+		public GameKeys Dash = new GameKeys(Keys.V, Buttons.RightShoulder);
 
 		public GameKeys Start = new GameKeys(Keys.Space, Buttons.Start);
 		public GameKeys Back = new GameKeys(Keys.Escape, Buttons.Back);
@@ -151,7 +151,8 @@ namespace MissionToDepths
 			}
 			sr.Close();
 
-			// Jump, Weapon, Lock and Dash stay null if the config file lacks their line.
+			// Jump, Weapon, Lock and Dash keep the shipped keys above if the config file lacks their
+			// line.
 			FunctionalKeys.Add(Jump);
 			FunctionalKeys.Add(Weapon);
 			FunctionalKeys.Add(Lock);

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Microsoft.Xna.Framework.Input;
 using MissionToDepths.Scene;
@@ -35,6 +36,25 @@ namespace MissionToDepths.Tests
             game.Press(Keys.Down);
             Assert.Equal(0, game.Run(g => GameFixture.Private<int>(g.CurrentScene, "mPointingStage")));
             Assert.Equal("0", File.ReadAllText("data.sav").Trim());
+        }
+
+        [Fact]
+        public void AKeyConfigWithoutTheWeaponLineKeepsTheShippedWeaponKey()
+        {
+            string home = Directory.GetCurrentDirectory();
+            string dir = Path.Combine(Path.GetTempPath(), "mtd-keys-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "script"));
+            File.WriteAllText(Path.Combine(dir, "script", "keyconfig.txt"), "z A Jump\nc L Lock\nv R Dash\n");
+            Keys weapon = game.Run(g =>
+            {
+                InputManager input = new InputManager(g);
+                Directory.SetCurrentDirectory(dir);
+                try { input.Initialize(); } finally { Directory.SetCurrentDirectory(home); }
+                input.Update();
+                return input.Weapon.Keyboard;
+            });
+            Directory.Delete(dir, true);
+            Assert.Equal(Keys.X, weapon);
         }
     }
 }
