@@ -20,7 +20,7 @@ namespace MissionToDepths
             // including one repeated in the file.
             Dict.Clear();
 
-            var sr = new StreamReader("script/constants.csv");
+            using var sr = new StreamReader("script/constants.csv");
             var line = "";
             while ((line = sr.ReadLine()) != null)
             {

@@ -184,8 +184,6 @@ namespace MissionToDepths
 			var keyboard = Keyboard.GetState();
 			var xbox = GamePad.GetState(PlayerIndex.One);
 
-			LeftStick.RefreshState(xbox.ThumbSticks.Left);
-
 			// Opposite directions held together both read as released.
 			if ((keyboard.IsKeyDown(Up.Keyboard) || xbox.IsButtonDown(Up.Button)) && (keyboard.IsKeyDown(Down.Keyboard) || xbox.IsButtonDown(Down.Button)))
 			{
@@ -208,6 +206,8 @@ namespace MissionToDepths
 				Left.RefreshState(keyboard.IsKeyDown(Left.Keyboard) || xbox.IsButtonDown(Left.Button));
 				Right.RefreshState(keyboard.IsKeyDown(Right.Keyboard) || xbox.IsButtonDown(Right.Button));
 			}
+			// The stick reads the directions refreshed above.
+			LeftStick.RefreshState(xbox.ThumbSticks.Left);
 			
 
 

@@ -240,11 +240,11 @@ namespace MissionToDepths.Effect
             if (TimeKey.HasValue)
             {
                 Counter++;
-                // LoopNum -1 loops forever: stepping past LoopEnd jumps back to LoopStart, so the
+                // LoopNum -1 loops forever: reaching LoopEnd jumps back to LoopStart, so the
                 // particle never dies here.
                 if (TimeKey.Value.LoopNum == -1)
                 {
-                    if (Counter > TimeKey.Value.LoopEnd)
+                    if (Counter >= TimeKey.Value.LoopEnd)
                         Counter = TimeKey.Value.LoopStart;
                 }
                 else

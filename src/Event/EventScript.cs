@@ -28,7 +28,7 @@ namespace MissionToDepths.Event
         {
             string line, label = "";
             List<string[]> sentences = null;
-            StreamReader Stream = new StreamReader(path);
+            using StreamReader Stream = new StreamReader(path);
             while((line = Stream.ReadLine()) != null)
             {
                 if (line == "")
