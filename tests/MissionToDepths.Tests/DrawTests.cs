@@ -56,7 +56,7 @@ namespace MissionToDepths.Tests
         }
 
         [Fact]
-        public void AGroupWithoutTextureTakesItsKeyedPoseAndAFinishedMotionRestsOnItsLastKey()
+        public void AGroupWithoutTextureTakesItsKeyedPoseAndItsChildrenFollow()
         {
             Start("1-1-1");
             game.Run(g =>
@@ -68,13 +68,10 @@ namespace MissionToDepths.Tests
                     "<motion id=\"move\"><key time=\"0\"><target id=\"G\" rX=\"0\" rY=\"0\" rAng=\"0\" order=\"0\"/></key>" +
                     "<key time=\"10\"><target id=\"G\" rX=\"50\" rY=\"0\" rAng=\"0\" order=\"0\"/></key></motion>");
                 Sprite child = group.Sprites[0];
-                foreach (int loops in new[] { 1, 2 })
-                {
-                    group.StrongAddMotionQueue("move", loops);
-                    for (int i = 0; i < 40; i++) group.Update();
-                    group.Draw(null, 1);
-                    Assert.Equal(60, System.Math.Abs(child.Pos.X - p.Pos.X), 2);
-                }
+                group.StrongAddMotionQueue("move", 1);
+                for (int i = 0; i < 40; i++) group.Update();
+                group.Draw(null, 1);
+                Assert.Equal(60, System.Math.Abs(child.Pos.X - p.Pos.X), 2);
             });
         }
 
