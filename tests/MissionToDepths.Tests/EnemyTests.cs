@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -87,6 +88,49 @@ namespace MissionToDepths.Tests
             game.Hold(Keys.Right, false);
             Assert.False(other.IsEnabled);
             Assert.DoesNotContain(game.Run(g => CurrentFloor(g).Triggers), t => t.ID == "E1");
+        }
+
+        [Fact]
+        public void HomingShotsAndHeadsKeepAValidAimWithThePlayerDeadAhead()
+        {
+            Start("2-1-2");
+            game.Run(g =>
+            {
+                Floor f = CurrentFloor(g);
+                Vector2 p = Player(g).Pos;
+                // A shot flying straight at the player at its height.
+                AcidgunAcid shot = new AcidgunAcid(f, p - new Vector2(200, 0), new Vector2(1, 0));
+                shot.Update();
+                Assert.False(float.IsNaN(shot.V.X));
+                // A head facing right (Angle a quarter turn) with the player level on its right.
+                Pakkunshooterhead head = new Pakkunshooterhead(f, p - new Vector2(200, 0), First<Pakkun>(g));
+                typeof(Token).GetProperty("Angle").SetValue(head, (float)(Math.PI / 2));
+                head.Update();
+                Assert.False(float.IsNaN(head.Angle));
+            });
+        }
+
+        [Fact]
+        public void WalkersTiltToTheSlopeOfTheirPlateAndSineBatsComeBackEachPeriod()
+        {
+            Start("2-1-2");
+            game.Run(g =>
+            {
+                Floor f = CurrentFloor(g);
+                Dictionary<string, string> props = new Dictionary<string, string> { { "Type", "Normal" }, { "IsFacingRight", "false" }, { "TriggerID", "" }, { "Mode", "Sine" }, { "IsHoming", "false" } };
+                foreach ((Vector2 vec, double angle) in new[] { (new Vector2(48, -48), Math.PI / 4), (new Vector2(-96, 48), Math.PI + Math.Atan(0.5)), (new Vector2(-96, -48), Math.PI - Math.Atan(0.5)) })
+                {
+                    Plate plate = new Plate(f, new Vector2(480, 96), new Vector2(480, 96) + vec);
+                    f.Plates.AddFirst(plate);
+                    Walkenemy walker = new Walkenemy(f, new Vector2(480, 96) + vec / 2, props, null);
+                    f.Plates.Remove(plate);
+                    Assert.Equal((float)angle, walker.Angle);
+                }
+                // Ten periods of 60 frames bring the bat back to the height it started from.
+                Bat bat = new Bat(f, new Vector2(480, 96), props, null);
+                for (int i = 0; i < 600; i++) bat.Update();
+                Assert.Equal(96, bat.Pos.Y, 1f);
+            });
         }
 
         [Fact]

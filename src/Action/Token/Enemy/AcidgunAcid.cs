@@ -51,9 +51,9 @@ namespace MissionToDepths.Action.Token.Enemy
                 {
                     angle = 0;
                 }
-                // The sign of the cross product picks the turn direction.
+                // The sign of the cross product picks the turn direction; 0 turns as positive.
                 float c = Enemy.Cross(V, a);
-                c /= Math.Abs(c);
+                c = c < 0 ? -1 : 1;
 
                 //回転
                 if (angle > Constants.Dict["ENEMY_ACIDGUNACID_ROTANGLE"])

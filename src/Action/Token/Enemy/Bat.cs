@@ -274,8 +274,8 @@ namespace MissionToDepths.Action.Token.Enemy
                             break;
                         }
                 }
-                // After the increment, the switch sees timer values 1 to T-1.
-                if (this.timer == this.T - 1)
+                // After the increment, the switch sees timer values 1 to T.
+                if (this.timer == this.T)
                 {
                     this.timer = 0;
                 }

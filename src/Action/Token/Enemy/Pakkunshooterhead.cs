@@ -56,9 +56,9 @@ namespace MissionToDepths.Action.Token.Enemy
 
             float cross = Cross(NowAngle, PlayerAngle);//外積
 
-            // Reduces the cross product to +1 or -1 to choose the turning direction. When it is
-            // exactly 0 this yields NaN.
-            cross /= (float)Math.Abs(cross);
+            // Reduces the cross product to +1 or -1 to choose the turning direction; exactly 0
+            // gives +1.
+            cross = cross < 0 ? -1 : 1;
 
             if (angleDiff > 0.02f)
             {

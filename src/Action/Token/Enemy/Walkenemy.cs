@@ -179,7 +179,7 @@ namespace MissionToDepths.Action.Token.Enemy
                     }
                     else
                     {
-                        if (FollowingPlate.Vec.X > FollowingPlate.Vec.Y)
+                        if (Math.Abs(FollowingPlate.Vec.X) > Math.Abs(FollowingPlate.Vec.Y))
                         {
                             Angle = (float)(Math.Atan(1.0 / 2.0));
                         }
@@ -193,7 +193,7 @@ namespace MissionToDepths.Action.Token.Enemy
                 {
                     if (FollowingPlate.Vec.Y > 0)
                     {
-                        if (FollowingPlate.Vec.X > FollowingPlate.Vec.Y)
+                        if (Math.Abs(FollowingPlate.Vec.X) > Math.Abs(FollowingPlate.Vec.Y))
                         {
                             Angle = (float)(Math.PI + Math.Atan(1.0 / 2.0));
                         }
@@ -204,7 +204,7 @@ namespace MissionToDepths.Action.Token.Enemy
                     }
                     else
                     {
-                        if (FollowingPlate.Vec.X > FollowingPlate.Vec.Y)
+                        if (Math.Abs(FollowingPlate.Vec.X) > Math.Abs(FollowingPlate.Vec.Y))
                         {
                             Angle = (float)(Math.PI - Math.Atan(1.0 / 2.0));
                         }
