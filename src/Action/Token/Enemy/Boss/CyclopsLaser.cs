@@ -28,7 +28,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             base.Update();
             Count++;
             // When the Cyclops dies, all of its laser segments end with it.
-            if (Owner.IsDead) Die();
+            if (Owner.IsDead && !IsDead) Die();
 
             if (IsDead) {
                 Alpha *= 0.9f;

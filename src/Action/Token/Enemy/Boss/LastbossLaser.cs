@@ -39,7 +39,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             Count++;
 
             // Die resets Count, so the fade below counts from the owner's death.
-            if (Owner.IsDead) Die();
+            if (Owner.IsDead && !IsDead) Die();
 
             if (IsDead)
             {

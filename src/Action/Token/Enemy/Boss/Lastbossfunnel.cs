@@ -450,9 +450,9 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             // around its slot.
             if (alpha <= 3f) { alpha = 0f; }
             else { alpha *= 0.04f; }
-            // Normalize of a zero vector gives NaN; this only stays harmless while alpha is 0, so
-            // the scaled result is zero.
-            v.Normalize();
+            // Normalize of a zero vector gives NaN, so a funnel already on its target skips it;
+            // alpha is 0 there, so the scaled result is zero.
+            if (v != Vector2.Zero) v.Normalize();
             // Speed eases in as MaxSpeed*(1 - exp(-0.04*distance)); at 100 away it is about 98
             // percent of MaxSpeed.
             v.X = v.X * (MaxSpeed * (1 - (float)Math.Exp(-alpha)));

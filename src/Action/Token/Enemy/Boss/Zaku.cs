@@ -719,8 +719,9 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             SeqDamage += drop.Power;
 
             // Enough combined drop power while the opening is young jumps Count to one frame
-            // before closing. The second check keeps Count from being moved back.
-            if ((SeqDamage >= Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_SEQUENTIALDAMAGE"])) && (Count < Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]) - 1))
+            // before closing. Only the Damaged state counts this way, and the last check keeps
+            // Count from being moved back.
+            if (State == ZakuState.Damaged && (SeqDamage >= Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_SEQUENTIALDAMAGE"])) && (Count < Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]) - 1))
             {
                 Count = Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]) - 1;
                 SeqDamage = 0;

@@ -121,9 +121,9 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
 
                 //外積からどちら側に回転するべきか求める
                 float cross = Cross(basedAngle, relatively);
-                // A cross value of 0 (player dead ahead or directly behind) makes this 0/0, which
-                // is NaN.
-                cross /= Math.Abs(cross);
+                // A cross value of 0 (player dead ahead or directly behind) turns the same way as a
+                // positive one.
+                cross = cross < 0 ? -1 : 1;
 
                 //毎フレーム0.02ラジアンずつ回転する
                 if (rot > 0.02f)

@@ -36,7 +36,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             if (Owner != null)
             {
                 // The laser dies as soon as its owner dies or is damaged.
-                if (Owner.IsDead ||Owner.State== ZakuState.Damaged)
+                if ((Owner.IsDead ||Owner.State== ZakuState.Damaged) && !IsDead)
                 {
                     Die();
                 }
