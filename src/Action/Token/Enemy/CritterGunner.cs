@@ -259,6 +259,7 @@ namespace MissionToDepths.Action.Token.Enemy
             Jump(new Vector2(0, -8));
             Sprite.StrongAddMotionQueue("die", 1);
             IsBodiless = true;
+            IsShooting = false;
             Game.SoundManager.PlaySE("enemyCritterDie");
             base.Die();
         }

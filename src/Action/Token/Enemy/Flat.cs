@@ -142,8 +142,8 @@ namespace MissionToDepths.Action.Token.Enemy
                 this.TmpVector.Y = this.DefaultPos.Y + this.AbsVector.Y * Sin;
                 this.Pos = this.TmpVector;
                 this.SinTimer += 1;
-                // The timer wraps at T-1, so each cycle skips its last frame.
-                if (this.SinTimer == this.T - 1) this.SinTimer = 0;
+                // The timer wraps at T, so each cycle covers T frames.
+                if (this.SinTimer == this.T) this.SinTimer = 0;
             }
         }
 

@@ -141,9 +141,8 @@ namespace MissionToDepths.Action.Token.Enemy
                 Pos = TmpVector;
 
                 SinTimer++;
-                // The timer wraps at T-1, so each cycle covers T-1 frames and skips the final
-                // phase step.
-                if (SinTimer == T - 1)
+                // The timer wraps at T, so each cycle covers T frames.
+                if (SinTimer == T)
                     SinTimer = 0;
                 
             }

@@ -253,12 +253,12 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             }
             else if (Lifestate % 2 == 0)
             {
-                // Even phases chase the player. Horizontal pursuit stops outside x 816..2352 so
-                // the boss stays over the arena.
+                // Even phases chase the player. Outside x 816..2352 horizontal pursuit further out
+                // stops, so the boss stays over the arena.
                 Vector2 vec;
                 vec = Floor.Player.Pos - Pos;
                 vec.Normalize();
-                if((Pos.X < 816)||(2352 < Pos.X)){
+                if((Pos.X < 816 && vec.X < 0)||(2352 < Pos.X && vec.X > 0)){
                     vec.X = 0;
                 }
                 V = Constants.Dict["ENEMY_LASTBOSS_FLYVELOCITY"] * vec;
@@ -291,7 +291,9 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                             Sprite.EnableShape("EYE");
                         }
                     }
-                    // No attack is chosen until the climb is done.
+                    // No attack is chosen until the climb is done; Count restarts so that the pick
+                    // comes on the first frame after it.
+                    Count = 0;
                     return;
                 }
                 else

@@ -341,13 +341,13 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 dif = Floor.Player.Pos - Pos;
                 const float alpha = 0.04f;
                 v.X = AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count));
-                v.Y = AttackHomingY * (1 - (float)Math.Exp(-alpha * (float)Math.Abs(dif.Y)));
+                v.Y = AttackHomingY * (1 - (float)Math.Exp(-alpha * (float)Math.Abs(dif.Y - 150f + 150f * FunnelNum)));
                 if (Owner.IsFacingRight == false)
                 {
                     v.X = v.X * (-1f);
                 }
                 // Each funnel homes toward a line 150 above, level with, or 150 below the player,
-                // keeping the column shape.
+                // keeping the column shape; the pull above weakens near the funnel's own line.
                 if (dif.Y - 150f< 0 && FunnelNum == 0)
                 {
                     v.Y = v.Y * (-1f);

@@ -135,7 +135,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             if (dPos.X > Owner.marginw
               && dPos.X < Floor.MapForAStar.GetLength(1) * 48 - Owner.margine
               && dPos.Y > Owner.Pos.Y + 150 - 110
-              && Pos.Y < Floor.MapForAStar.GetLength(0) * 48 - (Owner.margins - marginslower))
+              && dPos.Y < Floor.MapForAStar.GetLength(0) * 48 - (Owner.margins - marginslower))
             {
                 return true;
             }
