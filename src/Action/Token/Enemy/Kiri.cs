@@ -108,9 +108,8 @@ namespace MissionToDepths.Action.Token.Enemy
                 float w = (float)Math.PI / 30;
                 V = new Vector2(V.X, w * amp * (float)Math.Cos(w * Count));
             }
-            // The separated flag makes the drop happen once. The check does not test IsDead, so a
-            // dead kiri can still drop its walker.
-            if (Math.Abs(Floor.Player.Pos.X - Pos.X) <= distance && !separated) {
+            // The separated flag makes the drop happen once, and a dead kiri drops no walker.
+            if (Math.Abs(Floor.Player.Pos.X - Pos.X) <= distance && !separated && !IsDead) {
                 Game.SoundManager.PlaySE("enemyWalkenemyFall");
                 Vector2 tmpPos = Pos;
                 // The walker appears 76 pixels below and inherits the flight velocity, type and

@@ -149,7 +149,7 @@ namespace MissionToDepths.Action.Token.Enemy
         public override void TouchedByDrop(Drop.Drop drop, Shape shape) {
             base.TouchedByDrop(drop, shape);
             Damage(drop.Power);
-            if (IsDead) Game.SoundManager.PlaySE("enemyDoggyDie");
+            if (IsDead) Game.SoundManager.PlaySE("enemySlimeDie");
             Sprite.SetColor("BODY", Color.White*0.5f);
             
         }
