@@ -975,7 +975,8 @@ namespace MissionToDepths.Action.Token.Draw
 			if(Textures.Count == 0) return Sprites[0].IsInsideWindow();
 
 			// The drawn position, with the parents' offsets and the parallax scaling of SpriteDraw.
-			Vector2 Start = (Pos - (Floor.Camera.DrawBase + new Vector2(400, 300))) * (1 - ParentToken.Depth) + Floor.Camera.DrawBase + new Vector2(400, 300) - TextureOrigin;
+			Vector2 center = Floor.Camera.DrawBase + new Vector2(400, 300);
+			Vector2 Start = (Pos - center) * (1 - ParentToken.Depth) + center - TextureOrigin;
 			Vector2 Size = new Vector2(Textures[0].Width, Textures[0].Height);
 
 			// Overlap test against an 800x600 view starting at the camera's DrawBase. It ignores
