@@ -223,13 +223,13 @@ namespace MissionToDepths.Action {
 				foreach( Plate l2 in plates ) {
 					if( l1 != l2 ) {
 						if( l1.Start == l2.End ) {
-							next = l2;
-						} else if( l1.End == l2.Start ) {
 							prev = l2;
+						} else if( l1.End == l2.Start ) {
+							next = l2;
 						}
 					}
 				}
-				l1.Bind( prev, next );
+				l1.Bind( next, prev );
 			}
 			// Runs only after every plate is bound, because CalcThrough follows Next links across
 			// the whole list.
