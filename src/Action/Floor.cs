@@ -1503,13 +1503,13 @@ namespace MissionToDepths.Action
             triggerRect.Height = (int)Math.Abs(trigger.Start.Y - trigger.End.Y) + player.Rect.Height;
 
             //今の足元と前フレームの足元について判断
-            Vector2 dummy1 = player.Pos + new Vector2(player.Rect.Left, player.Rect.Top);
-            Vector2 dummy2 = dummy1 - player.V;
+            Vector2 corner = player.Pos + new Vector2(player.Rect.Left, player.Rect.Top);
+            Vector2 prevCorner = corner - player.V;
 
             // The trigger fires only on entry: the point is inside now and was outside last frame.
             // Standing inside does not fire again, and neither does a teleport that both starts
             // and ends inside.
-            return IsPointInsideRect(dummy1, triggerRect) && !IsPointInsideRect(dummy2, triggerRect);
+            return IsPointInsideRect(corner, triggerRect) && !IsPointInsideRect(prevCorner, triggerRect);
         }
 
         private bool IsPointInsideRect(Vector2 point, Microsoft.Xna.Framework.Rectangle rect)
