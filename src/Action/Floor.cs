@@ -1231,9 +1231,9 @@ namespace MissionToDepths.Action
 
             // The loops run over a snapshot, so enumeration stays valid even if Drops changes
             // inside the touch callbacks.
-            LinkedList<Drop> temp = new LinkedList<Drop>();
-            foreach (Drop drop in Drops) temp.AddLast(drop);
-            foreach (Drop drop in temp)
+            LinkedList<Drop> dropSnapshot = new LinkedList<Drop>();
+            foreach (Drop drop in Drops) dropSnapshot.AddLast(drop);
+            foreach (Drop drop in dropSnapshot)
             {
                 // Only player drops hit enemies and gimmicks. Other drops still test against
                 // plates below.
@@ -1250,7 +1250,7 @@ namespace MissionToDepths.Action
                 }
             }
 
-            foreach (Drop drop in temp)
+            foreach (Drop drop in dropSnapshot)
             {
                 if (drop.IsDead || !(drop.ParentToken is Player)) continue;
 
@@ -1268,7 +1268,7 @@ namespace MissionToDepths.Action
             //ここで床
             int count = 0;
             Plate hitplate = null;
-            foreach (Drop drop in temp)
+            foreach (Drop drop in dropSnapshot)
             {
                 if (drop.IsDead) continue;
 
@@ -1399,11 +1399,11 @@ namespace MissionToDepths.Action
 
             {
                 //踏んだりして動いた先にトリガーが入ってしまう場合、諦める
-                LinkedList<Trigger> temp = new LinkedList<Trigger>();
+                LinkedList<Trigger> triggerSnapshot = new LinkedList<Trigger>();
                 // Firing removes a trigger from Triggers, so the loop walks a copy. Each trigger
                 // therefore fires once per stage load.
-                foreach (Trigger trigger in Triggers) temp.AddLast(trigger);
-                foreach (Trigger trigger in temp)
+                foreach (Trigger trigger in Triggers) triggerSnapshot.AddLast(trigger);
+                foreach (Trigger trigger in triggerSnapshot)
                 {
                     if (CollisionTrigger(Player, trigger))
                     {
