@@ -1462,29 +1462,29 @@ namespace MissionToDepths.Action
 
         private bool JudgeStep(Shape player, Shape enemy)
         {
-            Token.Draw.Rectangle player1 = player as Token.Draw.Rectangle;
+            Token.Draw.Rectangle playerRect = player as Token.Draw.Rectangle;
             if (enemy is Token.Draw.Rectangle)
             {
-                Token.Draw.Rectangle enemy1 = enemy as Token.Draw.Rectangle;
-                Vector2 vertex1 = enemy1.Pos
-                    + new Vector2((float)(enemy1.Width * Math.Cos(enemy1.Angle)), (float)(enemy1.Width * Math.Sin(enemy1.Angle)));
-                Vector2 vertex4 = enemy1.Pos
-                    + new Vector2((float)(-enemy1.Height * Math.Sin(enemy1.Angle)), (float)(enemy1.Height * Math.Cos(enemy1.Angle)));
+                Token.Draw.Rectangle enemyRect = enemy as Token.Draw.Rectangle;
+                Vector2 vertex1 = enemyRect.Pos
+                    + new Vector2((float)(enemyRect.Width * Math.Cos(enemyRect.Angle)), (float)(enemyRect.Width * Math.Sin(enemyRect.Angle)));
+                Vector2 vertex4 = enemyRect.Pos
+                    + new Vector2((float)(-enemyRect.Height * Math.Sin(enemyRect.Angle)), (float)(enemyRect.Height * Math.Cos(enemyRect.Angle)));
                 Vector2 center = (vertex1 + vertex4) / 2;
 
                 // For an enemy facing left, the center is mirrored about the rectangle's origin to
                 // follow the flipped sprite.
-                if (!enemy1.Parent.ParentToken.IsFacingRight)
-                    center.X -= 2 * (center - enemy1.Pos).X;
+                if (!enemyRect.Parent.ParentToken.IsFacingRight)
+                    center.X -= 2 * (center - enemyRect.Pos).X;
 
                 // A stomp counts only when the player's bottom is above the enemy's center line.
-                return player1.Pos.Y + player1.Height < center.Y;
+                return playerRect.Pos.Y + playerRect.Height < center.Y;
             }
             else if (enemy is Circle)
             {
-                Circle enemy1 = enemy as Circle;
+                Circle enemyCircle = enemy as Circle;
                 //上半分にいるかのみ判定する
-                return player1.Pos.Y + player1.Height < enemy1.Pos.Y;
+                return playerRect.Pos.Y + playerRect.Height < enemyCircle.Pos.Y;
             }
             return false;
         }
