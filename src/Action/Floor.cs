@@ -738,24 +738,24 @@ namespace MissionToDepths.Action
             plates = ConnectPlates(plates);
             platesThrough = ConnectPlates(platesThrough);
 
-            LinkedList<Plate> res = new LinkedList<Plate>();
+            LinkedList<Plate> solidPlates = new LinkedList<Plate>();
             foreach (Line item in plates)
             {
-                res.AddLast(new Plate(this, item.Start, item.End));
+                solidPlates.AddLast(new Plate(this, item.Start, item.End));
             }
-            LinkedList<Plate> res2 = new LinkedList<Plate>();
+            LinkedList<Plate> throughPlates = new LinkedList<Plate>();
             foreach (Line item in platesThrough)
             {
-                res2.AddLast(new Plate(this, item.Start, item.End));
+                throughPlates.AddLast(new Plate(this, item.Start, item.End));
             }
 
             // Solid and pass-through sets are bound separately. This keeps their Next/Prev links
             // from crossing between the two sets.
-            Plate.BindLines(res);
-            Plate.BindLines(res2);
+            Plate.BindLines(solidPlates);
+            Plate.BindLines(throughPlates);
 
-            foreach (Plate plate1 in res) Plates.AddLast(plate1);
-            foreach (Plate plate1 in res2) Plates.AddLast(plate1);
+            foreach (Plate plate1 in solidPlates) Plates.AddLast(plate1);
+            foreach (Plate plate1 in throughPlates) Plates.AddLast(plate1);
         }
 
         /// <summary>
