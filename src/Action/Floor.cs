@@ -282,8 +282,7 @@ namespace MissionToDepths.Action
                 {
                     w = Convert.ToInt32(node.Attributes.GetNamedItem("width").Value);
                     h = Convert.ToInt32(node.Attributes.GetNamedItem("height").Value);
-                    string str = node.ChildNodes[0].InnerText;
-                    string[] csd = str.Split(',');
+                    string[] csd = node.ChildNodes[0].InnerText.Split(',');
                     int[] data = new int[csd.Count()];
                     for (int i = 0; i < csd.Count(); i++)
                     {
