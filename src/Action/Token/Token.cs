@@ -289,7 +289,7 @@ namespace MissionToDepths.Action.Token
         {
             // Gravity is added every frame and fall speed is capped at FALL_MAX. With GRAVITY 0.5
             // and FALL_MAX 8, V.Y 7.8 becomes 8.
-            V = new Vector2(V.X, (float)Math.Min(V.Y + Constants.Dict["GRAVITY"], Constants.Dict["FALL_MAX"]));
+            V = new Vector2(V.X, Math.Min(V.Y + Constants.Dict["GRAVITY"], Constants.Dict["FALL_MAX"]));
         }
 
         virtual protected void Die()
@@ -305,7 +305,7 @@ namespace MissionToDepths.Action.Token
         {
             IsRemoved = true;
             foreach (var effect in Effects)
-                Game.Effects.Remove((EffectToken)effect);
+                Game.Effects.Remove(effect);
             Effects.Clear();
             foreach (var seCue in LoopSECues)
                 seCue.Stop(AudioStopOptions.Immediate);
