@@ -221,10 +221,9 @@ namespace MissionToDepths.Action.Token
                 {
                     Pos += vec;
                     Vector2 a = plate.Vec;
-                    Vector2 b = V;
                     // Projects V onto the plate direction. With a = (4,3) and V = (0,5): 15 / 25 =
                     // 0.6, giving (2.4, 1.8).
-                    V = Dot(a, b) / (a.X * a.X + a.Y * a.Y) * a;
+                    V = Dot(a, V) / (a.X * a.X + a.Y * a.Y) * a;
                 }
             }
         }
