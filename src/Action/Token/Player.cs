@@ -14,7 +14,7 @@ namespace MissionToDepths.Action.Token
     {
         Texture2D snipeGuide;
         Texture2D playerArm;
-        Vector2 armCordination;
+        Vector2 armDirection;
         bool isAttacking;
 
         int mLife = 3;
@@ -374,8 +374,8 @@ namespace MissionToDepths.Action.Token
                 // The sniper shot stops movement on a plate while the button is held.
                 if (ShotType == ShotType.Snipe) { RelativeV = 0; }
                 isAttacking = true;
-                armCordination = CalcCordination();
-                CreateDrop(armCordination);
+                armDirection = CalcArmDirection();
+                CreateDrop(armDirection);
             }
             else
             {
@@ -386,39 +386,39 @@ namespace MissionToDepths.Action.Token
             }
 
         }
-        Vector2 CalcCordination()
+        Vector2 CalcArmDirection()
         {
-            Vector2 cord = Vector2.Zero;
+            Vector2 dir = Vector2.Zero;
             float deadAccuracy = 0.2f;
             // Tilts of 0.2 or less count as no input.
             if (Game.InputManager.LeftStick.Value.Length() > deadAccuracy)
             {
-                cord = Game.InputManager.LeftStick.Value;
+                dir = Game.InputManager.LeftStick.Value;
             }
             // With no vertical aim, which includes a neutral stick, the shot goes straight toward
             // the facing side.
-            if (cord.Y == 0)
+            if (dir.Y == 0)
             {
-                cord.X = IsFacingRight ? 1 : -1;
+                dir.X = IsFacingRight ? 1 : -1;
             }
             // While lock is held, the aim is mirrored so it never points behind the player.
             if (Game.InputManager.Lock.Pressed)
             {
-                if (IsFacingRight && cord.X < 0)
+                if (IsFacingRight && dir.X < 0)
                 {
-                    cord.X = cord.X * -1;
+                    dir.X = dir.X * -1;
                 }
-                else if (!IsFacingRight && cord.X > 0)
+                else if (!IsFacingRight && dir.X > 0)
                 {
-                    cord.X = cord.X * -1;
+                    dir.X = dir.X * -1;
                 }
             }
 
             // The vector is never zero here, because X is forced to ±1 whenever Y is 0.
-            cord.Normalize();
-            return cord;
+            dir.Normalize();
+            return dir;
         }
-        void CreateDrop(Vector2 cord)
+        void CreateDrop(Vector2 dir)
         {
             float dropV = 0;
             int accelTime = 0;
@@ -458,12 +458,12 @@ namespace MissionToDepths.Action.Token
             // The muzzle offset mirrors with facing. Turning by the aim angle minus π when facing
             // left keeps the offset on the left side.
             Vector2 startPos = IsFacingRight ? new Vector2(55, -16) : new Vector2(-55, -16);
-            double rad = Math.Atan2(cord.Y, cord.X);
+            double rad = Math.Atan2(dir.Y, dir.X);
             if(!IsFacingRight) rad -= Math.PI;
             startPos = RotVector(startPos, rad);
-            LinkedList<Vector2> cords = new LinkedList<Vector2>();
+            LinkedList<Vector2> dirs = new LinkedList<Vector2>();
             // Spread fires no centre drop, only the three angled ones added below.
-            if (ShotType != ShotType.Spread) { cords.AddLast(cord); }
+            if (ShotType != ShotType.Spread) { dirs.AddLast(dir); }
             switch (ShotType)
             {
                 case ShotType.Spread:
@@ -471,32 +471,32 @@ namespace MissionToDepths.Action.Token
                     {
                         // The wide Spread drop is tilted 33.75° toward the side that is up when
                         // facing. The other two are tilted ±11.25°.
-                        cords.AddLast(RotVector(cord, -1 * 0.75f * Math.PI / 4));
+                        dirs.AddLast(RotVector(dir, -1 * 0.75f * Math.PI / 4));
                     }
                     else
                     {
-                        cords.AddLast(RotVector(cord, 1 * 0.75f * Math.PI / 4));
+                        dirs.AddLast(RotVector(dir, 1 * 0.75f * Math.PI / 4));
                     }
-                    cords.AddLast(RotVector(cord, -1 * 0.25f * Math.PI / 4));
-                    cords.AddLast(RotVector(cord, 1 * 0.25f * Math.PI / 4));
+                    dirs.AddLast(RotVector(dir, -1 * 0.25f * Math.PI / 4));
+                    dirs.AddLast(RotVector(dir, 1 * 0.25f * Math.PI / 4));
                     break;
                 case ShotType.Shower:
                     // Shower fires nine drops: the centre plus ±11.25°, ±22.5°, ±33.75° and ±45°.
-                    cords.AddLast(RotVector(cord, 1 * 0.25f * Math.PI));
-                    cords.AddLast(RotVector(cord, -1 * 0.25f * Math.PI));
-                    cords.AddLast(RotVector(cord, 1 * 0.125f * Math.PI));
-                    cords.AddLast(RotVector(cord, -1 * 0.125f * Math.PI));
-                    cords.AddLast(RotVector(cord, 1 * 0.0625f * Math.PI));
-                    cords.AddLast(RotVector(cord, -1 * 0.0625f * Math.PI));
-                    cords.AddLast(RotVector(cord, 3 * 0.0625f * Math.PI));
-                    cords.AddLast(RotVector(cord, -3 * 0.0625f * Math.PI));
+                    dirs.AddLast(RotVector(dir, 1 * 0.25f * Math.PI));
+                    dirs.AddLast(RotVector(dir, -1 * 0.25f * Math.PI));
+                    dirs.AddLast(RotVector(dir, 1 * 0.125f * Math.PI));
+                    dirs.AddLast(RotVector(dir, -1 * 0.125f * Math.PI));
+                    dirs.AddLast(RotVector(dir, 1 * 0.0625f * Math.PI));
+                    dirs.AddLast(RotVector(dir, -1 * 0.0625f * Math.PI));
+                    dirs.AddLast(RotVector(dir, 3 * 0.0625f * Math.PI));
+                    dirs.AddLast(RotVector(dir, -3 * 0.0625f * Math.PI));
                     break;
             }
             switch (ShotType)
             {
                 case ShotType.Normal:
 
-                    Floor.DropFactory.CreateDrop(DropType.Normal, this.Pos + startPos, dropV * cord, accelTime, this);
+                    Floor.DropFactory.CreateDrop(DropType.Normal, this.Pos + startPos, dropV * dir, accelTime, this);
 
                     Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "shibuki", startPos * 0.7f));
 
@@ -504,7 +504,7 @@ namespace MissionToDepths.Action.Token
                     break;
                 case ShotType.Spread:
 
-                    foreach (Vector2 v2 in cords)
+                    foreach (Vector2 v2 in dirs)
                     {
                         Floor.DropFactory.CreateDrop(DropType.Spread, this.Pos + startPos, dropV * v2, accelTime, this);
                     }
@@ -515,15 +515,15 @@ namespace MissionToDepths.Action.Token
                     break;
                 case ShotType.Snipe:
                     Game.SoundManager.PlaySE("shotSnipe");
-                    Floor.DropFactory.CreateDrop(DropType.Snipe, this.Pos + startPos, dropV * cord, accelTime, this);
+                    Floor.DropFactory.CreateDrop(DropType.Snipe, this.Pos + startPos, dropV * dir, accelTime, this);
 
-                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "snipeshock", startPos, (float)Math.Atan2((double)cord.Y, (double)cord.X)));
+                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "snipeshock", startPos, (float)Math.Atan2((double)dir.Y, (double)dir.X)));
 
                     AttackIntervalTimer = (int)Constants.Dict["DROP_SNIPE_INTERVAL"];
                     break;
                 case ShotType.Shower:
                     Game.SoundManager.PlaySE("shotShower");
-                    foreach (Vector2 v2 in cords)
+                    foreach (Vector2 v2 in dirs)
                     {
                         // Shower drops inherit the player's horizontal speed and start closer in,
                         // at 0.7 of the muzzle offset.
@@ -536,13 +536,13 @@ namespace MissionToDepths.Action.Token
                     break;
                 case ShotType.Grenade:
                     Game.SoundManager.PlaySE("shotGrenadeShot");
-                    Floor.DropFactory.CreateDrop(DropType.Grenade, this.Pos + startPos, dropV * cord, accelTime, this);
+                    Floor.DropFactory.CreateDrop(DropType.Grenade, this.Pos + startPos, dropV * dir, accelTime, this);
 
-                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "grenadeshock", startPos, (float)Math.Atan2((double)cord.Y, (double)cord.X)));
+                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "grenadeshock", startPos, (float)Math.Atan2((double)dir.Y, (double)dir.X)));
 
                     // The recoil pushes the player opposite to the aim at 3 times the unit vector,
                     // unless the player is on a plate.
-                    GrenadeKnockBack(cord);
+                    GrenadeKnockBack(dir);
                     // Resetting the counter starts the invincible and stun windows without losing
                     // life, so the recoil cannot be steered.
                     DamageCount = 0;
@@ -847,13 +847,13 @@ namespace MissionToDepths.Action.Token
                 // because the flipped texture is not symmetric. The flipped arm already points
                 // left, so facing left it turns by the aim angle less a half turn.
                 spriteBatch.Draw(playerArm, Pos - this.Floor.Camera.DrawBase, null, Color.White,
-                          (float)Math.Atan2((double)armCordination.Y, (double)armCordination.X) - (IsFacingRight ? 0 : (float)Math.PI),
+                          (float)Math.Atan2((double)armDirection.Y, (double)armDirection.X) - (IsFacingRight ? 0 : (float)Math.PI),
                           centerPos,
                           1.0f, effect, 0.0f);
                 if (ShotType == ShotType.Snipe)
                 {
                     float spaceSa = 30f;
-                    float theta = (float)Math.Atan2((double)armCordination.Y, (double)armCordination.X);
+                    float theta = (float)Math.Atan2((double)armDirection.Y, (double)armDirection.X);
                     centerPos = new Vector2(10, 10);
                     Vector2 startpos = IsFacingRight ? new Vector2(55, -16) : new Vector2(-55, -16);
                     // The same mirrored muzzle math as CreateDrop keeps the guide line starting
@@ -865,7 +865,7 @@ namespace MissionToDepths.Action.Token
                     for (int i = 0; i < 1000 / spaceSa; i++)
                     {
                         spriteBatch.Draw(snipeGuide, 
-                            Pos + startpos - this.Floor.Camera.DrawBase + armCordination * spaceSa * ((float)i + 0.5f),
+                            Pos + startpos - this.Floor.Camera.DrawBase + armDirection * spaceSa * ((float)i + 0.5f),
                             null, Color.White * 0.3f, theta, centerPos,
                             1.0f, effect, 0.0f);
 
