@@ -105,15 +105,15 @@ namespace MissionToDepths.Action.Token.Draw
 			get
 			{
 				List<AnimeFrame> frames = AnimeDefinitions[CurrentAnimeQueue.Value.ID].Frames;
-				int temp = 0;
+				int totalTime = 0;
 
 				for(int i = 0; i < frames.Count(); i++)
 				{
-					temp += frames[i].Time;
+					totalTime += frames[i].Time;
 				}
 
 				// Frame durations summed. With frames of 4 and 6 ticks, the values run 0..10.
-				return AnimeCounter % (temp + 1);
+				return AnimeCounter % (totalTime + 1);
 			}
 		}
 
@@ -122,15 +122,15 @@ namespace MissionToDepths.Action.Token.Draw
 			get
 			{
 				List<AnimeFrame> frames = AnimeDefinitions[CurrentAnimeQueue.Value.ID].Frames;
-				int temp = 0;
+				int totalTime = 0;
 
 				for(int i = 0; i < frames.Count(); i++)
 				{
-					temp += frames[i].Time;
+					totalTime += frames[i].Time;
 				}
 
 				// An animation whose frame times total zero would divide by zero here.
-				return AnimeCounter / temp;
+				return AnimeCounter / totalTime;
 			}
 		}
 
@@ -797,15 +797,15 @@ namespace MissionToDepths.Action.Token.Draw
 			if(CurrentAnimeQueue == null) return;
 
 			List<AnimeFrame> frames = AnimeDefinitions[CurrentAnimeQueue.Value.ID].Frames;
-			int temp = 0;
+			int frameEnd = 0;
 
 			for(int i = 0; i < frames.Count(); i++)
 			{
-				temp += frames[i].Time;
+				frameEnd += frames[i].Time;
 
 				// Picks the frame whose cumulative time range contains the current tick. With
 				// frames of 4 and 6, ticks 0-3 show the first frame.
-				if(ActualCurrentTimeAnime < temp)
+				if(ActualCurrentTimeAnime < frameEnd)
 				{
 					TextureSuffix = frames[i].Suffix;
 					return;
