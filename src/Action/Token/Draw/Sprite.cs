@@ -377,10 +377,10 @@ namespace MissionToDepths.Action.Token.Draw
 			switch(shapeNode.Name)
 			{
 				case "rect":
-					Shapes.Add((Shape)(new Rectangle(this, shapeNode.Attributes["id"].Value, new Vector2(Convert.ToSingle(shapeNode.Attributes["rX"].Value), Convert.ToSingle(shapeNode.Attributes["rY"].Value)), shapeNode.Attributes["colPlayer"].Value == "true", shapeNode.Attributes["colBullet"].Value == "true", shapeNode.Attributes["colStep"].Value == "true", Convert.ToInt32(shapeNode.Attributes["width"].Value), Convert.ToInt32(shapeNode.Attributes["height"].Value))));
+					Shapes.Add(new Rectangle(this, shapeNode.Attributes["id"].Value, new Vector2(Convert.ToSingle(shapeNode.Attributes["rX"].Value), Convert.ToSingle(shapeNode.Attributes["rY"].Value)), shapeNode.Attributes["colPlayer"].Value == "true", shapeNode.Attributes["colBullet"].Value == "true", shapeNode.Attributes["colStep"].Value == "true", Convert.ToInt32(shapeNode.Attributes["width"].Value), Convert.ToInt32(shapeNode.Attributes["height"].Value)));
 					break;
 				case "circle":
-					Shapes.Add((Shape)(new Circle(this, shapeNode.Attributes["id"].Value, new Vector2(Convert.ToSingle(shapeNode.Attributes["rX"].Value), Convert.ToSingle(shapeNode.Attributes["rY"].Value)), shapeNode.Attributes["colPlayer"].Value == "true", shapeNode.Attributes["colBullet"].Value == "true", shapeNode.Attributes["colStep"].Value == "true", Convert.ToSingle(shapeNode.Attributes["radius"].Value))));
+					Shapes.Add(new Circle(this, shapeNode.Attributes["id"].Value, new Vector2(Convert.ToSingle(shapeNode.Attributes["rX"].Value), Convert.ToSingle(shapeNode.Attributes["rY"].Value)), shapeNode.Attributes["colPlayer"].Value == "true", shapeNode.Attributes["colBullet"].Value == "true", shapeNode.Attributes["colStep"].Value == "true", Convert.ToSingle(shapeNode.Attributes["radius"].Value)));
 					break;
 				default:
 					break;
