@@ -52,12 +52,12 @@ namespace MissionToDepths.Action.Token.Draw
         {
             get
             {
-                int vec = Parent.ParentToken.IsFacingRight ? 1 : -1;
+                int direction = Parent.ParentToken.IsFacingRight ? 1 : -1;
                 // Rotates the relative offset by the parent angle, scaled per axis; when facing
                 // left the X offset and the angle sign are both negated, mirroring the shape.
                 return Parent.Pos + new Vector2(
-                    (float)(Math.Cos(Parent.Angle) * vec * RelativePos.X * Parent.Scale.X - Math.Sin(vec * Parent.Angle) * RelativePos.Y * Parent.Scale.Y),
-                    (float)(Math.Sin(vec * Parent.Angle) * vec * RelativePos.X * Parent.Scale.X + Math.Cos(Parent.Angle) * RelativePos.Y * Parent.Scale.Y));
+                    (float)(Math.Cos(Parent.Angle) * direction * RelativePos.X * Parent.Scale.X - Math.Sin(direction * Parent.Angle) * RelativePos.Y * Parent.Scale.Y),
+                    (float)(Math.Sin(direction * Parent.Angle) * direction * RelativePos.X * Parent.Scale.X + Math.Cos(Parent.Angle) * RelativePos.Y * Parent.Scale.Y));
             }
         }
         /// <summary>ParentのAngle</summary>
@@ -84,19 +84,19 @@ namespace MissionToDepths.Action.Token.Draw
             // 中心位置を求める
             Vector2 center = circle.Pos - rect.Pos;
             // When facing left the rectangle extends leftwards from Pos, so Width is applied with
-            // vec = -1.
-            int vec = rect.Parent.ParentToken.IsFacingRight?1:-1;
-            // Rotates the circle centre by -vec * Angle around rect.Pos (a mirrored rectangle is
+            // direction = -1.
+            int direction = rect.Parent.ParentToken.IsFacingRight?1:-1;
+            // Rotates the circle centre by -direction * Angle around rect.Pos (a mirrored rectangle is
             // turned the other way), putting it in the rectangle's unrotated frame before the
             // axis tests.
             Vector2 c = new Vector2(
-                (center.X * (float)Math.Cos(-vec * rect.Angle) - center.Y * (float)Math.Sin(-vec * rect.Angle)),
-                (center.X * (float)Math.Sin(-vec * rect.Angle) + center.Y * (float)Math.Cos(-vec * rect.Angle))
+                (center.X * (float)Math.Cos(-direction * rect.Angle) - center.Y * (float)Math.Sin(-direction * rect.Angle)),
+                (center.X * (float)Math.Sin(-direction * rect.Angle) + center.Y * (float)Math.Cos(-direction * rect.Angle))
             ) + rect.Pos;
             
 
             // 矩形の内部にいる場合
-            if ((c.X - rect.Pos.X) * (c.X - (rect.Pos.X + vec * rect.Width)) < 0 && (c.Y - rect.Pos.Y) * (c.Y - (rect.Pos.Y + rect.Height)) < 0)
+            if ((c.X - rect.Pos.X) * (c.X - (rect.Pos.X + direction * rect.Width)) < 0 && (c.Y - rect.Pos.Y) * (c.Y - (rect.Pos.Y + rect.Height)) < 0)
             {
                 // A product below zero means the point lies strictly between the two edges on that
                 // axis; points exactly on an edge fall through to the distance test.
@@ -107,14 +107,14 @@ namespace MissionToDepths.Action.Token.Draw
             Vector2 closestPos = c;
 
             // 座標Xが右側にはみ出ている
-            if (vec * c.X > vec * (rect.Pos.X + vec * rect.Width))
+            if (direction * c.X > direction * (rect.Pos.X + direction * rect.Width))
             {
                 // Clamp to the nearest edge on X; with a left-facing rectangle the comparisons are
-                // multiplied by vec, so both branches depend on it.
-                closestPos.X = rect.Pos.X + vec * rect.Width;
+                // multiplied by direction, so both branches depend on it.
+                closestPos.X = rect.Pos.X + direction * rect.Width;
             }
             // 座標Xが左側にはみ出ている
-            else if (vec * c.X < vec * rect.Pos.X)
+            else if (direction * c.X < direction * rect.Pos.X)
             {
                 closestPos.X = rect.Pos.X;
             }
