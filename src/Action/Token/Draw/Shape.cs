@@ -153,12 +153,12 @@ namespace MissionToDepths.Action.Token.Draw
                 wx.X = -wx.X;
                 hy.X = -hy.X;
             }
-            // aa and bb are the point's position along each edge as a fraction: 0 at Pos, 1 at the
-            // far edge. Both must lie strictly inside 0..1. Width or Height of zero makes these
-            // divide by zero.
-            float aa = Vector2.Dot(wx, AP) / Vector2.Dot(wx, wx);
-            float bb = Vector2.Dot(hy, AP) / Vector2.Dot(hy, hy);
-            return (aa > 0 && aa < 1 && bb > 0 && bb < 1);
+            // widthFraction and heightFraction are the point's position along each edge as a
+            // fraction: 0 at Pos, 1 at the far edge. Both must lie strictly inside 0..1. Width or
+            // Height of zero makes these divide by zero.
+            float widthFraction = Vector2.Dot(wx, AP) / Vector2.Dot(wx, wx);
+            float heightFraction = Vector2.Dot(hy, AP) / Vector2.Dot(hy, hy);
+            return (widthFraction > 0 && widthFraction < 1 && heightFraction > 0 && heightFraction < 1);
         }
         public bool Collision(Shape shape)
         {
