@@ -94,7 +94,7 @@ namespace MissionToDepths.Action.Token.Drop
                 }
 
                 // Alpha falls from 0.95 to 0 over the 20 fade frames.
-                Alpha = 1f - ((float)FadeCount / 20f);
+                Alpha = 1f - (FadeCount / 20f);
             }
             else
             {
@@ -155,8 +155,7 @@ namespace MissionToDepths.Action.Token.Drop
             Die();
             Remove();
 
-            Effect.Effect hit = new Effect.Effect(Game, null, this, false, "kemuri", new Vector2(0));
-            Game.Effects.AddLast(hit);
+            Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "kemuri", new Vector2(0)));
         }
 
         /// <summary>
@@ -170,8 +169,7 @@ namespace MissionToDepths.Action.Token.Drop
             Die();
             Remove();
 
-            Effect.Effect hit = new Effect.Effect(Game, null, this, false, "kemuri", new Vector2(0));
-            Game.Effects.AddLast(hit);
+            Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "kemuri", new Vector2(0)));
         }
     }
 }
