@@ -152,7 +152,7 @@ namespace MissionToDepths.Action.Token.Gimmick
 
 					// Over the 60-frame cycle, AnimeCount/30 alternates between the two textures,
 					// 0 and 1.
-					spriteBatch.Draw(Textures[AnimeCount/ShakeSignOffset],vec,r,Color.White*0.7f);
+					spriteBatch.Draw(Textures[AnimeCount/(AnimeCycleCount/2)],vec,r,Color.White*0.7f);
 
 					// vec is rebuilt from the base position after each tile because the offsets
 					// above are absolute, not cumulative.
