@@ -74,8 +74,6 @@ namespace MissionToDepths.Action.Token.Gimmick
 
         }
 
-        #region IGimmick メンバ
-
         public override void Update()
         {
             // Count advances only while unlocked, but base.Update still runs every frame.
@@ -126,8 +124,6 @@ namespace MissionToDepths.Action.Token.Gimmick
             }
             base.Update();
         }
-
-        #endregion
 
         public void Unlock()
         {
