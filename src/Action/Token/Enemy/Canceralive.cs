@@ -78,7 +78,7 @@ namespace MissionToDepths.Action.Token.Enemy
 					}
 				}
 				
-				if (FollowingPlate != null && IsBesideEdge2)
+				if (FollowingPlate != null && IsBesideWall)
 				{
 					RelativeV = 0;
 					pushed = true;

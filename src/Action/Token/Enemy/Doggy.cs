@@ -71,7 +71,7 @@ namespace MissionToDepths.Action.Token.Enemy {
 			obligeangle = -obligeangle;
 			}
 
-			else if (FollowingPlate != null && IsBesideEdge2){
+			else if (FollowingPlate != null && IsBesideWall){
 				Turn(!IsFacingRight);
 				Angle = -Angle;
 				obligeangle = -obligeangle;

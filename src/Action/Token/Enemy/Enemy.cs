@@ -105,7 +105,7 @@ namespace MissionToDepths.Action.Token.Enemy
         /// Mirror of IsBesideEdge for a vertical plate that runs the other way (a wall rising
         /// ahead); open plate ends do not count here.
         /// </summary>
-        protected bool IsBesideEdge2
+        protected bool IsBesideWall
         {
             get
             {

@@ -85,7 +85,7 @@ namespace MissionToDepths.Action.Token.Enemy
                 // toward the wrong tilt.
                 Angle = -Angle;
                 obligeangle = - obligeangle;
-            } else if (FollowingPlate != null && IsBesideEdge2) {//IsEdgeReturnがfalseの時はお互いがバッティングした時にだけ反転
+            } else if (FollowingPlate != null && IsBesideWall) {//IsEdgeReturnがfalseの時はお互いがバッティングした時にだけ反転
                 Turn(!IsFacingRight);
                 Angle = -Angle;
                 obligeangle = -obligeangle;
