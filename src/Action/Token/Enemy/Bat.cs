@@ -65,9 +65,7 @@ namespace MissionToDepths.Action.Token.Enemy
             {
                 // T is scaled by 60 into Update ticks and truncated, so T=1.5 gives a 90-tick wave
                 // period.
-                double n = (60 * Convert.ToDouble(properties["T"]));
-                
-                T = (int)n;
+                T = (int)(60 * Convert.ToDouble(properties["T"]));
             }
             else
                 T = 60;

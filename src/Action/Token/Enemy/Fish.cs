@@ -58,7 +58,7 @@ namespace MissionToDepths.Action.Token.Enemy
             if (properties.ContainsKey("Velocity")) { BasicVelocity = InterpretVector(properties["Velocity"]); }
             else { BasicVelocity = new Vector2(IsFacingRight ? 1f : -1, 0); }//周期の平均x速度
             // T is given in seconds and stored in frames at 60 per second; e.g. T=2.5 gives 150.
-            if (properties.ContainsKey("T")) { double dt = 60.0 * Convert.ToDouble(properties["T"]); T = (int)dt; }
+            if (properties.ContainsKey("T")) { T = (int)(60.0 * Convert.ToDouble(properties["T"])); }
             else { T = 180; }//正弦波の周期
             if (properties.ContainsKey("Limit")) { limit = Convert.ToInt32(properties["Limit"]); }//移動距離
             else { limit = 480; }

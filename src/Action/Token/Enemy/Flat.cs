@@ -91,8 +91,7 @@ namespace MissionToDepths.Action.Token.Enemy
             if (properties.ContainsKey("T"))
             {
                 // T is given in seconds at 60 frames per second. For example, 1.5 gives 90 frames.
-                double tmp = 60d * Convert.ToDouble(properties["T"]);
-                this.T = (int)tmp;
+                this.T = (int)(60d * Convert.ToDouble(properties["T"]));
             }
             else { this.T = 90; }//1.5秒=90
 

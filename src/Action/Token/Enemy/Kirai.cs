@@ -85,8 +85,7 @@ namespace MissionToDepths.Action.Token.Enemy
             {
                 // T is given in seconds and stored in frames at 60 per second, e.g. 1.5 becomes
                 // 90, which is also the default.
-                double dT = 60.0 * Convert.ToDouble(properties["T"]);
-                T = (int)dT;
+                T = (int)(60.0 * Convert.ToDouble(properties["T"]));
             }
             else
             {
