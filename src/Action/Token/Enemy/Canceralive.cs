@@ -58,7 +58,7 @@ namespace MissionToDepths.Action.Token.Enemy
 				}
 
 				// Fades out linearly over 360 frames, and is removed once it leaves the window.
-				Alpha = (float)System.Math.Max(0, 1 - (float)(count) / 360);
+				Alpha = System.Math.Max(0, 1 - (float)(count) / 360);
 				if (!IsInsideWindow) Remove();
 				return;
 			}

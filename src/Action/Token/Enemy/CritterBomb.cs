@@ -40,7 +40,7 @@ namespace MissionToDepths.Action.Token.Enemy {
 			// Velocity is captured before base.Land, which may change V. The bounce reverses the
 			// vertical speed, scaled by the hop coefficient.
 			Vector2 vel = new Vector2(this.V.X, -this.V.Y *
-				(float)Constants.Dict["ENEMY_BOMB_HOP_COEF"]);
+				Constants.Dict["ENEMY_BOMB_HOP_COEF"]);
 			base.Land(plate, t1, t2);
 			this.Jump(vel);
 			if( IsInsideWindow ) {
@@ -65,7 +65,7 @@ namespace MissionToDepths.Action.Token.Enemy {
 			if( IsInsideWindow ) {
 				Game.SoundManager.PlaySE( "enemyBombExplode" );
 			}
-			Game.Effects.AddLast( new Effect.Effect( Game, ( Effect.Effect )null, ( Token )this,
+			Game.Effects.AddLast( new Effect.Effect( Game, null, this,
 				true, "smallexplode", new Vector2( 0.0f, 0.0f ) ) );
 			base.Die();
 		}
@@ -86,7 +86,7 @@ namespace MissionToDepths.Action.Token.Enemy {
 			Vector2 rtn = (v.X * vec.X + v.Y * vec.Y) * vec +
 				(float)(Math.Sqrt(Math.Pow(v.Length(), 2) -
 				Math.Pow((v.X * vec.X + v.Y * vec.Y), 2))) *
-				(float)Constants.Dict["ENEMY_BOMB_HOP_COEF"] * Direction;
+				Constants.Dict["ENEMY_BOMB_HOP_COEF"] * Direction;
 			
 
 

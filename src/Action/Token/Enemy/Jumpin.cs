@@ -25,7 +25,7 @@ namespace MissionToDepths.Action.Token.Enemy {
 				}
 				else if (values[i].StartsWith("y"))
 				{
-					rtn.Y = (float)Convert.ToSingle(values[i].Substring(1));
+					rtn.Y = Convert.ToSingle(values[i].Substring(1));
 				}
 
 			}
@@ -68,9 +68,9 @@ namespace MissionToDepths.Action.Token.Enemy {
 				// The horizontal default follows the facing direction. The vertical one is negated
 				// so the jump goes up.
 				jumpvec = new Vector2(this.IsFacingRight
-					? (float)Constants.Dict["ENEMY_JUMPIN_JUMPVEC_X"]
-					: (float)-Constants.Dict["ENEMY_JUMPIN_JUMPVEC_X"],
-					-(float)Constants.Dict["ENEMY_JUMPIN_JUMPVEC_Y"]);
+					? Constants.Dict["ENEMY_JUMPIN_JUMPVEC_X"]
+					: -Constants.Dict["ENEMY_JUMPIN_JUMPVEC_X"],
+					-Constants.Dict["ENEMY_JUMPIN_JUMPVEC_Y"]);
 			}
 			if (properties.ContainsKey("WaitVisible"))
 			{
