@@ -74,7 +74,7 @@ namespace MissionToDepths.Action.Token.Enemy {
 		{
 			// Rotating by -π/2 maps (x, y) to (y, -x), a normal of the plate direction.
 			vec.Normalize();
-			Vector2 Direction = new Vector2(
+			Vector2 normal = new Vector2(
 				(float)(vec.X * Math.Cos(-Math.PI / 2)
 				- vec.Y * Math.Sin(-Math.PI / 2)),
 				(float)(vec.X * Math.Sin(-Math.PI / 2)
@@ -83,14 +83,10 @@ namespace MissionToDepths.Action.Token.Enemy {
 			// The tangential part is kept and the normal part's magnitude is scaled by the hop
 			// coefficient. For example, vec (1,0) and v (3,4) give 3·(1,0) + 4·coef·(0,-1). The
 			// normal part always points to the same side of the plate.
-			Vector2 rtn = (v.X * vec.X + v.Y * vec.Y) * vec +
+			return (v.X * vec.X + v.Y * vec.Y) * vec +
 				(float)(Math.Sqrt(Math.Pow(v.Length(), 2) -
 				Math.Pow((v.X * vec.X + v.Y * vec.Y), 2))) *
-				Constants.Dict["ENEMY_BOMB_HOP_COEF"] * Direction;
-			
-
-
-			return rtn;
+				Constants.Dict["ENEMY_BOMB_HOP_COEF"] * normal;
 		}
 
 		public override void TouchedByDrop(Drop.Drop drop, Draw.Shape shape)
