@@ -44,27 +44,27 @@ namespace MissionToDepths.Action.Token.Enemy
             if (RemainCount < Constants.Dict["ENEMY_ACIDGUNACID_HOMING"])
             {
                 //こっからベクトルの向き計算
-                Vector2 a = Floor.Player.Pos - Pos;
+                Vector2 toPlayer = Floor.Player.Pos - Pos;
                 // NaN from a zero-length vector or rounding past ±1 is treated as no turn.
-                double angle = Math.Acos(Vector2.Dot(a, V) / (a.Length() * V.Length()));
+                double angle = Math.Acos(Vector2.Dot(toPlayer, V) / (toPlayer.Length() * V.Length()));
                 if (Double.IsNaN(angle))
                 {
                     angle = 0;
                 }
                 // The sign of the cross product picks the turn direction; 0 turns as positive.
-                float c = Enemy.Cross(V, a);
-                c = c < 0 ? -1 : 1;
+                float cross = Enemy.Cross(V, toPlayer);
+                cross = cross < 0 ? -1 : 1;
 
                 //回転
                 if (angle > Constants.Dict["ENEMY_ACIDGUNACID_ROTANGLE"])
                 {
                     // Turns by at most ENEMY_ACIDGUNACID_ROTANGLE per frame, or by exactly the
                     // remaining angle when that is smaller.
-                    V = RotVector(V, c * Constants.Dict["ENEMY_ACIDGUNACID_ROTANGLE"]);
+                    V = RotVector(V, cross * Constants.Dict["ENEMY_ACIDGUNACID_ROTANGLE"]);
                 }
                 else
                 {
-                    V = RotVector(V, c * angle);
+                    V = RotVector(V, cross * angle);
                 }
             }
 
