@@ -10,7 +10,7 @@ namespace MissionToDepths.Action.Token.Enemy
     internal class Pakkunshooterhead : Enemy
     {
 
-        private int count, count2;
+        private int count, fadecount;
         private Pakkun Owner;
 
         public Pakkunshooterhead(Floor floor, Vector2 pos, Pakkun owner)
@@ -34,9 +34,9 @@ namespace MissionToDepths.Action.Token.Enemy
             base.Update();
             if (Owner.IsDead)
             {
-                count2++;
+                fadecount++;
                 Alpha *= 0.9f;
-                if (count2 >= 20)
+                if (fadecount >= 20)
                 {
                     Remove();
                 }
@@ -44,17 +44,17 @@ namespace MissionToDepths.Action.Token.Enemy
             }
             // Angle 0 means facing up, so the facing vector is built from Angle minus a quarter
             // turn; Angle 0 gives (0, -1).
-            Vector2 NowAngle = new Vector2((float)Math.Cos(Angle - (float)Math.PI / 2), (float)Math.Sin(Angle - (float)Math.PI / 2));
-            Vector2 PlayerAngle = Floor.Player.Pos - this.Pos;
+            Vector2 facing = new Vector2((float)Math.Cos(Angle - (float)Math.PI / 2), (float)Math.Sin(Angle - (float)Math.PI / 2));
+            Vector2 toPlayer = Floor.Player.Pos - this.Pos;
 
-            double angleDiff = Math.Acos(Vector2.Dot(PlayerAngle, NowAngle) / (PlayerAngle.Length() * NowAngle.Length()));//相対座標同士のなす角を求める
+            double angleDiff = Math.Acos(Vector2.Dot(toPlayer, facing) / (toPlayer.Length() * facing.Length()));//相対座標同士のなす角を求める
 
             // Acos returns NaN when the player sits exactly on the head (zero length) or when
             // rounding pushes the ratio just past 1; treat either as already aimed.
             if (Double.IsNaN(angleDiff)) angleDiff = 0.0;
 
 
-            float cross = Cross(NowAngle, PlayerAngle);//外積
+            float cross = Cross(facing, toPlayer);//外積
 
             // Reduces the cross product to +1 or -1 to choose the turning direction; exactly 0
             // gives +1.
@@ -62,23 +62,23 @@ namespace MissionToDepths.Action.Token.Enemy
 
             if (angleDiff > 0.02f)
             {
-                NowAngle = RotVector(NowAngle, cross * 0.02f);
+                facing = RotVector(facing, cross * 0.02f);
             }
             else
             {
-                NowAngle = RotVector(NowAngle, cross * angleDiff);
+                facing = RotVector(facing, cross * angleDiff);
             }
 
             // Adds back the quarter turn removed above, so Angle keeps its facing-up convention.
-            this.Angle = (float)Math.Atan2(NowAngle.Y, NowAngle.X) + (float)Math.PI / 2;
+            this.Angle = (float)Math.Atan2(facing.Y, facing.X) + (float)Math.PI / 2;
             if (IsInsideWindow)
             {
                 count += 1;
                 if (Math.Abs(count) % Convert.ToInt32(Constants.Dict["ENEMY_SHOOTER_INTERVAL"]) == 0)
                 {
                     Sprite.StrongAddMotionQueue("shoot", 1);
-                    Floor.Enemies.AddLast(new AcidgunAcid(Floor, Pos + 30 * NowAngle, NowAngle));
-                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakusmallacid", 40 * NowAngle));
+                    Floor.Enemies.AddLast(new AcidgunAcid(Floor, Pos + 30 * facing, facing));
+                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakusmallacid", 40 * facing));
                     Game.SoundManager.PlaySE("playerAcid");
                 }
 
