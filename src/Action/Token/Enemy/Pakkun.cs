@@ -24,7 +24,7 @@ namespace MissionToDepths.Action.Token.Enemy
         /// Counts frames of the attack phase for Normal and Purple types. Zero means waiting;
         /// nonzero means the attack is playing out.
         /// </summary>
-        private int count2;
+        private int attackcount;
         private int waittime;
         private int togewaittime;
         private bool IsShooter;
@@ -186,7 +186,7 @@ namespace MissionToDepths.Action.Token.Enemy
                 }
                 return;
             }
-            if (count2 == 0)
+            if (attackcount == 0)
             {
                 // The wait count only advances after the player has been detected once. Detection
                 // stays latched until the attack cycle ends.
@@ -211,27 +211,27 @@ namespace MissionToDepths.Action.Token.Enemy
                     Sprite.StrongAddMotionQueue("attack", 1);
                     EnableShape();
                     count = 0;
-                    count2 = 1;
+                    attackcount = 1;
                 }
             }
             else
             {
                 // Attack timeline in frames: 12 starts the holding motion, 105 starts retracting
                 // and drops the hit shapes, 147 returns to waiting and clears detection.
-                count2++;
-                if (count2 == 12)
+                attackcount++;
+                if (attackcount == 12)
                 {
                     Sprite.StrongAddMotionQueue("attacked", -1);
                 }
-                if (count2 == 105)
+                if (attackcount == 105)
                 {
                     Sprite.StrongAddMotionQueue("return", 1);
                     DisableShape();
                 }
-                if (count2 == 147)
+                if (attackcount == 147)
                 {
                     Sprite.StrongAddMotionQueue("normal", -1);
-                    count2 = 0;
+                    attackcount = 0;
                     TobeAttack = false;
                 }
             }
