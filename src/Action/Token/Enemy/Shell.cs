@@ -17,7 +17,7 @@ namespace MissionToDepths.Action.Token.Enemy
         private int coinnum;
         private int count=0;
         
-        private int count2 = 0;
+        private int restcount = 0;
         private int waittime;
         /// <summary>
         /// Angle from the shell to the player in radians, from Math.Atan2, so it lies in -PI..PI
@@ -69,7 +69,7 @@ namespace MissionToDepths.Action.Token.Enemy
             attackdest = false;
         }
         /// <summary>
-        /// count2 == 0 means charging toward an attack; any other value means resting after one.
+        /// restcount == 0 means charging toward an attack; any other value means resting after one.
         /// </summary>
         public override void Update()
         {
@@ -85,7 +85,7 @@ namespace MissionToDepths.Action.Token.Enemy
                 return;
             }
             theta = (float)Math.Atan2((double)(Floor.Player.Pos.Y - Pos.Y), (double)(Floor.Player.Pos.X - Pos.X));
-            if (count2 == 0)
+            if (restcount == 0)
             {
                 // The count only grows while the player is inside the 108-degree cone above the
                 // shell, between -144 and -36 degrees; leaving it resets the charge.
@@ -144,7 +144,7 @@ namespace MissionToDepths.Action.Token.Enemy
                         Floor.Enemies.AddLast(new Shelltongue(Floor, Pos, this, theta));
                         Floor.Enemies.AddLast(new Shellattack(Floor, Pos, this));
                         count = 0;
-                        count2 = 1;
+                        restcount = 1;
                         
 
                     }
@@ -152,12 +152,12 @@ namespace MissionToDepths.Action.Token.Enemy
 
             else
             {
-                count2++;
+                restcount++;
                 // After 131 frames of rest, charging starts again from zero.
-                if (count2 == 131)
+                if (restcount == 131)
                 {
                     Sprite.StrongAddMotionQueue("normal", -1);
-                    count2 = 0;
+                    restcount = 0;
                     attackdest = true;
                 }
                 
