@@ -111,11 +111,11 @@ namespace MissionToDepths.Action.Token.Enemy
             // The separated flag makes the drop happen once, and a dead kiri drops no walker.
             if (Math.Abs(Floor.Player.Pos.X - Pos.X) <= distance && !separated && !IsDead) {
                 Game.SoundManager.PlaySE("enemyWalkenemyFall");
-                Vector2 tmpPos = Pos;
+                Vector2 walkerPos = Pos;
                 // The walker appears 76 pixels below and inherits the flight velocity, type and
                 // facing.
-                tmpPos.Y += 76;
-                Floor.Enemies.AddLast(new Walkenemy(Floor, tmpPos, V, type, IsFacingRight));
+                walkerPos.Y += 76;
+                Floor.Enemies.AddLast(new Walkenemy(Floor, walkerPos, V, type, IsFacingRight));
                 // Only the rider sprite is hidden; the flyer itself stays.
                 Sprite.DisableSprite("NORMAL");
                 Sprite.DisableSprite("NEEDLE");
