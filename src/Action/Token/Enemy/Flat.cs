@@ -23,7 +23,7 @@ namespace MissionToDepths.Action.Token.Enemy
         private bool IsStatic, IsSinMove;
         private Vector2 DefaultPos = new Vector2(0);
         private Vector2 AbsVector = new Vector2(0);
-        private Vector2 TmpVector = new Vector2(0);
+        private Vector2 SinPos = new Vector2(0);
 
         public Flat(Floor floor, Vector2 pos, Dictionary<string, string> properties, Gate gate)
             : base(floor, pos, "flat", properties["IsFacingRight"] == "true", properties["TriggerID"], gate)
@@ -137,9 +137,9 @@ namespace MissionToDepths.Action.Token.Enemy
                 // Sets the position directly instead of using V, so velocity from collisions has
                 // no effect in this mode.
                 this.Sin = (float)(Math.Sin(this.SinTimer * 2 * Math.PI / this.T));
-                this.TmpVector.X = this.DefaultPos.X + this.AbsVector.X * Sin;
-                this.TmpVector.Y = this.DefaultPos.Y + this.AbsVector.Y * Sin;
-                this.Pos = this.TmpVector;
+                this.SinPos.X = this.DefaultPos.X + this.AbsVector.X * Sin;
+                this.SinPos.Y = this.DefaultPos.Y + this.AbsVector.Y * Sin;
+                this.Pos = this.SinPos;
                 this.SinTimer += 1;
                 // The timer wraps at T, so each cycle covers T frames.
                 if (this.SinTimer == this.T) this.SinTimer = 0;

@@ -23,7 +23,7 @@ namespace MissionToDepths.Action.Token.Enemy
         bool IsSinMove;
         Vector2 DefaultPos = new Vector2(0);
         Vector2 AbsVector = new Vector2(0);
-        Vector2 TmpVector = new Vector2(0);
+        Vector2 SinPos = new Vector2(0);
 
         public Kirai(Floor floor, Vector2 pos, Dictionary<string, string> properties, MissionToDepths.Action.Token.Gimmick.Gate gate)
             : base(floor, pos, "kirai", properties["IsFacingRight"] == "true", properties["TriggerID"], gate)
@@ -104,7 +104,7 @@ namespace MissionToDepths.Action.Token.Enemy
         /// </summary>
         private Vector2 InterpretAbsVector(string line)
         {
-            Vector2 tmp = new Vector2(0f);
+            Vector2 vec = new Vector2(0f);
 
             // The format is comma-separated "x<number>" and "y<number>" pairs, e.g. "x2,y-1"; a
             // missing axis stays 0.
@@ -113,12 +113,12 @@ namespace MissionToDepths.Action.Token.Enemy
             for (int i = 0; i < words.Count(); i++)
             {
                 if (words[i].StartsWith("x"))
-                    tmp.X = Convert.ToSingle(words[i].Substring(1));
+                    vec.X = Convert.ToSingle(words[i].Substring(1));
                 else if (words[i].StartsWith("y"))
-                    tmp.Y = Convert.ToSingle(words[i].Substring(1));
+                    vec.Y = Convert.ToSingle(words[i].Substring(1));
             }
 
-            return tmp;
+            return vec;
         }
 
         public override void Update()
@@ -135,9 +135,9 @@ namespace MissionToDepths.Action.Token.Enemy
                 // the spawn.
                 Sin = (float)Math.Sin(SinTimer * 2.0f * Math.PI / (float)T);
 
-                TmpVector.X = DefaultPos.X + AbsVector.X * Sin;
-                TmpVector.Y = DefaultPos.Y + AbsVector.Y * Sin;
-                Pos = TmpVector;
+                SinPos.X = DefaultPos.X + AbsVector.X * Sin;
+                SinPos.Y = DefaultPos.Y + AbsVector.Y * Sin;
+                Pos = SinPos;
 
                 SinTimer++;
                 // The timer wraps at T, so each cycle covers T frames.
