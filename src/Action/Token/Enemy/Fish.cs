@@ -235,8 +235,8 @@ namespace MissionToDepths.Action.Token.Enemy
                 else if (!IsDead)
                 {
                     timer++;
-                    Vector2 a = new Vector2(0);
-                    a += BasicVelocity;
+                    Vector2 velocity = new Vector2(0);
+                    velocity += BasicVelocity;
                     if (timer == 1)
                     {
                         if (Floor.Player.Pos.Y < Pos.Y) { up = true; }
@@ -247,14 +247,14 @@ namespace MissionToDepths.Action.Token.Enemy
                         // Adds the derivative of an amp-high sine over T frames. timer resets at
                         // T/2-1, so only the first half-wave is used and the fish drifts one way,
                         // chosen at timer 1 by the player's height.
-                        a.Y -= amp * 2 * (float)Math.PI * (float)Math.Sin(timer * 2 * Math.PI / T) / T;
+                        velocity.Y -= amp * 2 * (float)Math.PI * (float)Math.Sin(timer * 2 * Math.PI / T) / T;
                     }
                     else
                     {
-                        a.Y += amp * 2 * (float)Math.PI * (float)Math.Sin(timer * 2 * Math.PI / T) / T;
+                        velocity.Y += amp * 2 * (float)Math.PI * (float)Math.Sin(timer * 2 * Math.PI / T) / T;
                     }
 
-                    V = a;
+                    V = velocity;
                     if (timer == (T / 2 - 1)) { timer = 0; }
                 }
             }
