@@ -26,7 +26,7 @@ namespace MissionToDepths.Action.Token.Enemy
         private int touched;
         private float Cos;
         private Random cRandom = new Random();
-        private float A2;
+        private float RandomA;
         private bool IsNear;
 
         /// <summary>
@@ -258,8 +258,8 @@ namespace MissionToDepths.Action.Token.Enemy
                             // is 0 to 19, so the factor spans 0.25 to 0.95, and 0 through 5 all
                             // give 0.25.
                             if (this.timer == 1 || this.timer == T / 2 + 1)
-                                A2 = A * Math.Max(cRandom.Next(20), 5) / 20;
-                            this.AddVector.Y += (float)(2.0f * Math.PI * A2 * Cos / T);
+                                RandomA = A * Math.Max(cRandom.Next(20), 5) / 20;
+                            this.AddVector.Y += (float)(2.0f * Math.PI * RandomA * Cos / T);
 
                             if (IsHoming == true)
                             {
