@@ -68,13 +68,13 @@ namespace MissionToDepths.Action.Token.Enemy {
 					// (50, -20) is mirrored for left facing.
 					Vector2 bombVec = Rand.NextDouble() < 0.7 ? new Vector2(Constants.Dict[ "ENEMY_BOMB_FAR_V_X" ], Constants.Dict[ "ENEMY_BOMB_FAR_V_Y" ])
 																					: new Vector2(Constants.Dict[ "ENEMY_BOMB_NEAR_V_X" ], Constants.Dict[ "ENEMY_BOMB_NEAR_V_Y" ]);
-					Vector2 pos = new Vector2(50f, -20f);
+					Vector2 offset = new Vector2(50f, -20f);
 					if ( !IsFacingRight ) {
 						bombVec.X *= -1;
-						pos.X *= -1;
+						offset.X *= -1;
 					}
 
-					Floor.Enemies.AddLast(new CritterBomb(Floor, Pos + pos, IsFacingRight, bombVec));
+					Floor.Enemies.AddLast(new CritterBomb(Floor, Pos + offset, IsFacingRight, bombVec));
 
 					if(IsInsideWindow)
 						Game.SoundManager.PlaySE("enemyBomberThrow");	// 爆弾を投げる音
