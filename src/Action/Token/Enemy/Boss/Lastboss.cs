@@ -373,7 +373,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         {
             if (Count == Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"]) + Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"]))
             {
-                LastbossFunnerAttackEnd();
+                LastbossFunnelAttackEnd();
             }
         }
         private void Funnel1Update()
@@ -416,7 +416,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             }
             if (Count == Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"]) + 2 * Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"]))
             {
-                LastbossFunnerAttackEnd();
+                LastbossFunnelAttackEnd();
             }
         }
 
@@ -636,7 +636,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         /// Ignored unless a funnel attack is running. It is called both from the boss's own timers
         /// and possibly from outside.
         /// </summary>
-        public void LastbossFunnerAttackEnd()
+        public void LastbossFunnelAttackEnd()
         {
             if (State == LastbossState.Funnel1 || State == LastbossState.Funnel2 || State == LastbossState.Funnel3 ||
                State == LastbossState.Funnel4 

@@ -535,7 +535,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             IsBodiless = false;
             Owner.IsFunnelDestroyed = true;
             // Losing a funnel ends a Funnel3 attack at once.
-            if (Owner.State == LastbossState.Funnel3) { Owner.LastbossFunnerAttackEnd(); } //もし致命傷がFunnel3だったら攻撃を終わらせる
+            if (Owner.State == LastbossState.Funnel3) { Owner.LastbossFunnelAttackEnd(); } //もし致命傷がFunnel3だったら攻撃を終わらせる
             Sprite.DisableShape("BODY");
         }
     }
