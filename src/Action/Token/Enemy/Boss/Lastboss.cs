@@ -12,7 +12,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         /// Phase counter, from 1 to 4. It only ever goes up, and only in DamagedUpdate. Even values
         /// fly toward the player, 3 flies over the centre, and 1 walks.
         /// </summary>
-        public int Lifestate = 1;//lifestateは生態の数
+        public int Phase = 1;//Phaseは生態の数
         /// <summary>
         /// The eye sits 125 px ahead of the body. Once the boss has turned over (Angle away from 0,
         /// up to PI in phase 3), the side flips, so the eye is 125 px behind the way it faces.
@@ -247,11 +247,11 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
 
         private void NormalUpdate()
         {
-            if (Lifestate == 1)
+            if (Phase == 1)
             {
                 RelativeV = IsFacingRight ? 1.35f : -1.35f;
             }
-            else if (Lifestate % 2 == 0)
+            else if (Phase % 2 == 0)
             {
                 // Even phases chase the player. Outside x 816..2352 horizontal pursuit further out
                 // stops, so the boss stays over the arena.
@@ -270,7 +270,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                     Angle = 0;
                 }
             }
-            else if (Lifestate == 3)
+            else if (Phase == 3)
             {
                 // Phase 3 first rises at 4 px/frame with the eye hidden while it rotates to PI. It
                 // becomes IsHigh only when it is both upside down and above y 300.
@@ -314,7 +314,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 Random rand = new Random();
                 do
                 {
-                    Nextnum = rand.Next(Math.Min(4,Lifestate+1));
+                    Nextnum = rand.Next(Math.Min(4,Phase+1));
                 } while (lastnum == Nextnum);
             }
             // Setting State resets Count, so this block runs once per Normal visit.
@@ -343,7 +343,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         private void LuminousUpdate()
         {
             // In phase 4 the boss drifts 2 px/frame toward the player's height while charging.
-            if(Lifestate == 4)
+            if(Phase == 4)
                 V = new Vector2(0, Floor.Player.Pos.Y - Pos.Y > 0 ? 2 : -2);
 
             // An exact match, so it relies on Count passing through every value. This holds
@@ -449,7 +449,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                     Sprite.EnableShape("SUBSTANCE");
                     // In phase 3 the open substance leads straight into the acid attack; otherwise
                     // into the laser charge.
-                    if (Lifestate == 3)
+                    if (Phase == 3)
                     {
                         State = LastbossState.Funnel4;
                     }
@@ -467,9 +467,9 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                     // These checks run in order, so one big hit can pass several thresholds at
                     // once. With MaxLife 100: below 75 gives phase 2, below 52.5 phase 3, below 25
                     // phase 4. 3*MaxLife/4 and MaxLife/4 use integer division.
-                    if (Lifestate == 1 && Life < 3 * MaxLife / 4)
+                    if (Phase == 1 && Life < 3 * MaxLife / 4)
                     {
-                        Lifestate = 2;
+                        Phase = 2;
                         // A small upward kick clears the ground before the legs are swapped for
                         // flight.
                         Jump(new Vector2(0, -0.1f));
@@ -477,15 +477,15 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                         Game.SoundManager.PlaySE("enemyCyclopsLaser");
                         Game.Effects.AddLast(new MissionToDepths.Effect.Effect(Game, null, this, false, "lastbossfly", new Vector2(0, 33)));
                     }
-                    if (Lifestate == 2 && Life < 2.1 * MaxLife / 4)
+                    if (Phase == 2 && Life < 2.1 * MaxLife / 4)
                     {
-                        Lifestate = 3;
+                        Phase = 3;
                         Game.SoundManager.PlaySE("enemyCyclopsLaser");
                         Game.Effects.AddLast(new MissionToDepths.Effect.Effect(Game, null, this, false, "zakudevided", EyeRelPos));
                     }
-                    if (Lifestate == 3 && Life < MaxLife / 4)
+                    if (Phase == 3 && Life < MaxLife / 4)
                     {
-                         Lifestate = 4;
+                         Phase = 4;
                     }
                     State = LastbossState.Normal;
                 }
@@ -672,7 +672,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             }
             else if ((tmp < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB"]) +
                Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_HEARTPROB"]) + Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB2"]))
-                &&(Lifestate == 3))
+                &&(Phase == 3))
             {
                 return "snipe";
             }

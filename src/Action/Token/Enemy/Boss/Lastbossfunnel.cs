@@ -280,9 +280,9 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                     // same frame can draw the same number.
                     Random rand = new Random();
                     int tmpRand = rand.Next(100);
-                    // At Lifestate 4 every eligible shot fires; otherwise the chance is
+                    // At Phase 4 every eligible shot fires; otherwise the chance is
                     // FUNNELACIDPROB out of 100.
-                    if (Owner.Lifestate == 4) {Floor.Enemies.AddLast(new LastbossfunnelAcid(Floor, Pos, this, true)); }
+                    if (Owner.Phase == 4) {Floor.Enemies.AddLast(new LastbossfunnelAcid(Floor, Pos, this, true)); }
                     else if (tmpRand < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELACIDPROB"]))
                     { Floor.Enemies.AddLast(new LastbossfunnelAcid(Floor, Pos, this, true)); }
                 }
