@@ -652,7 +652,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         }
 
         /// <summary>
-        /// tmp is 0..99, and the probability constants are used as cumulative percentage bands. The
+        /// roll is 0..99, and the probability constants are used as cumulative percentage bands. The
         /// third snipe band applies only in phase 3. Otherwise the item matches the attack chosen
         /// last.
         /// </summary>
@@ -660,17 +660,17 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         {
             /* ★Constants.Dicを使って次の回復アイテムを返す */
             Random rnd = new Random();
-            int tmp = rnd.Next(100);
-            if (tmp < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB"]))
+            int roll = rnd.Next(100);
+            if (roll < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB"]))
             {
                 return "snipe";
             }
-            else if (tmp < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB"]) +
+            else if (roll < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB"]) +
                Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_HEARTPROB"]))
             {
                 return "heart";
             }
-            else if ((tmp < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB"]) +
+            else if ((roll < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB"]) +
                Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_HEARTPROB"]) + Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_SNIPEPROB2"]))
                 &&(Phase == 3))
             {
