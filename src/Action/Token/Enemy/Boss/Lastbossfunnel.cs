@@ -77,16 +77,16 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                     case LastbossState.Funnel3:
                         //ファンネルの位置を調整して、前方３方向に送り出す。
                         Sprite.StrongAddMotionQueue("faceright", -1);
-                        float temp1 = (float)Math.Atan2((Floor.Player.Pos - Owner.Pos).Y, (Floor.Player.Pos - Owner.Pos).X);
+                        float ownerToPlayerAngle = (float)Math.Atan2((Floor.Player.Pos - Owner.Pos).Y, (Floor.Player.Pos - Owner.Pos).X);
                         if (FunnelNum == 1)
                         {
                             // The middle funnel (1) aims straight at the player at 390; the others
                             // sit at 265, rotated -0.3 and +0.3 radians from that line.
-                            DestPos = Owner.Pos + 390f * Enemy.RotVector(xVec, temp1);
+                            DestPos = Owner.Pos + 390f * Enemy.RotVector(xVec, ownerToPlayerAngle);
                         }
                         else
                         {
-                            DestPos = Owner.Pos + 265f * Enemy.RotVector(xVec, temp1 + 0.3 * (FunnelNum - 1));
+                            DestPos = Owner.Pos + 265f * Enemy.RotVector(xVec, ownerToPlayerAngle + 0.3 * (FunnelNum - 1));
                         }
                         Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "zakudevided", new Vector2(0f, 0f)));
                         Game.SoundManager.PlaySE("enemyCyclopsNage");
@@ -96,8 +96,8 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                         Sprite.StrongAddMotionQueue("faceright", -1);
                         // Slots step back by pi/6 per funnel: funnel 0 at +30 degrees, 1 on the
                         // player line, 2 at -30 degrees, all at Radius.
-                        float temp2 = (float)Math.Atan2((Floor.Player.Pos - Owner.Pos).Y, (Floor.Player.Pos - Owner.Pos).X) - (float)((Math.PI / 6) * (FunnelNum - 1));
-                        DestPos = Owner.Pos + Radius * new Vector2((float)Math.Cos(temp2), (float)Math.Sin(temp2));
+                        float slotAngle = (float)Math.Atan2((Floor.Player.Pos - Owner.Pos).Y, (Floor.Player.Pos - Owner.Pos).X) - (float)((Math.PI / 6) * (FunnelNum - 1));
+                        DestPos = Owner.Pos + Radius * new Vector2((float)Math.Cos(slotAngle), (float)Math.Sin(slotAngle));
                         Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "zakudevided", new Vector2(0f, 0f)));
                         Game.SoundManager.PlaySE("enemyCyclopsNage");
                         break;
@@ -243,31 +243,31 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         /// </summary>
         private void NormalUpdate()
         {
-            // tempt is the orbit period in frames; the layer-switch checks below use tempt/6
-            // steps, so tempt should be a multiple of 6 or some checks may never match.
-            int tempt = Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELYANGLET"]);
+            // period is the orbit period in frames; the layer-switch checks below use period/6
+            // steps, so period should be a multiple of 6 or some checks may never match.
+            int period = Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELYANGLET"]);
             //1*V字形に外側を向く位置へ
-            float theta = -(float)(Math.PI * (2f / 3f) * FunnelNum) + (float)(Math.PI * Count / (tempt));
-            // tempt / 3 * FunnelNum is integer division, giving each funnel a phase shift of one
+            float theta = -(float)(Math.PI * (2f / 3f) * FunnelNum) + (float)(Math.PI * Count / (period));
+            // period / 3 * FunnelNum is integer division, giving each funnel a phase shift of one
             // third of a period; the cos(phai) factor swings the distance from the boss between
             // -Radius and +Radius.
-            float phai = (float)((2 * Math.PI) * (Count + tempt / 3 * FunnelNum) / (tempt));
+            float phai = (float)((2 * Math.PI) * (Count + period / 3 * FunnelNum) / (period));
             DestPos = Owner.Pos + Radius * (float)(Math.Cos(phai)) * new Vector2((float)Math.Cos(theta), (float)Math.Sin(theta));
             DestAngleVec = RotVector(xVec, theta);
          
-            // Every tempt/6 frames one funnel changes layer, in turn 0 back, 1 front, 2 back, 0
+            // Every period/6 frames one funnel changes layer, in turn 0 back, 1 front, 2 back, 0
             // front, 1 back, 2 front.
-            if (Count % tempt == 0 && FunnelNum == 0)
+            if (Count % period == 0 && FunnelNum == 0)
             { SetBack(); }
-            if (Count % tempt == tempt/6 && FunnelNum == 1)
+            if (Count % period == period/6 && FunnelNum == 1)
             { SetFront(); }
-            if (Count % tempt == 2*tempt/6 && FunnelNum == 2)
+            if (Count % period == 2*period/6 && FunnelNum == 2)
             { SetBack(); }
-            if (Count % tempt == 3 * tempt / 6 && FunnelNum == 0)
+            if (Count % period == 3 * period / 6 && FunnelNum == 0)
             { SetFront(); }
-            if (Count % tempt == 4 * tempt / 6 && FunnelNum == 1)
+            if (Count % period == 4 * period / 6 && FunnelNum == 1)
             { SetBack(); }
-            if (Count % tempt == 5 * tempt / 6 && FunnelNum == 2)
+            if (Count % period == 5 * period / 6 && FunnelNum == 2)
             { SetFront(); }
 
             // Acid fires at most once every 70 frames, only in the front layer (SubDepth below
@@ -279,11 +279,11 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                     // A new Random each shot is seeded from the clock, so funnels firing in the
                     // same frame can draw the same number.
                     Random rand = new Random();
-                    int tmpRand = rand.Next(100);
+                    int roll = rand.Next(100);
                     // At Phase 4 every eligible shot fires; otherwise the chance is
                     // FUNNELACIDPROB out of 100.
                     if (Owner.Phase == 4) {Floor.Enemies.AddLast(new LastbossfunnelAcid(Floor, Pos, this, true)); }
-                    else if (tmpRand < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELACIDPROB"]))
+                    else if (roll < Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELACIDPROB"]))
                     { Floor.Enemies.AddLast(new LastbossfunnelAcid(Floor, Pos, this, true)); }
                 }
             }
@@ -373,9 +373,9 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 SetFront();
                 // The charge heads along the line from the boss to the player, not from the funnel
                 // itself.
-                float temp = (float)Math.Atan2((Floor.Player.Pos - Owner.Pos).Y, (Floor.Player.Pos - Owner.Pos).X);
+                float ownerToPlayerAngle = (float)Math.Atan2((Floor.Player.Pos - Owner.Pos).Y, (Floor.Player.Pos - Owner.Pos).X);
                 Vector2 nextDestPosVec = new Vector2(0f);
-                nextDestPosVec = Enemy.RotVector(xVec, temp);
+                nextDestPosVec = Enemy.RotVector(xVec, ownerToPlayerAngle);
                 const float alpha = 0.04f;
                 nextDestPosVec.X = nextDestPosVec.X * (AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count)));
                 nextDestPosVec.Y = nextDestPosVec.Y * (AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count)));
@@ -391,18 +391,18 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 SetFront();
                 // The angle points from the player toward the boss, so slot 1 lies between them;
                 // slots 0 and 2 are 0.9 radians to either side, 180 from the player.
-                float temp = (float)Math.Atan2((Owner.Pos - Floor.Player.Pos).Y, (Owner.Pos - Floor.Player.Pos).X);
-                DestPos = Floor.Player.Pos + 180f * Enemy.RotVector(xVec, temp + (0.9d * (FunnelNum - 1)));
+                float playerToOwnerAngle = (float)Math.Atan2((Owner.Pos - Floor.Player.Pos).Y, (Owner.Pos - Floor.Player.Pos).X);
+                DestPos = Floor.Player.Pos + 180f * Enemy.RotVector(xVec, playerToOwnerAngle + (0.9d * (FunnelNum - 1)));
             }
             if (Count > Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"])
                 + Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"]))
             {
                 SetFront();
-                float temp = (float)Math.Atan2((Owner.Pos - Floor.Player.Pos).Y, (Owner.Pos - Floor.Player.Pos).X);
+                float playerToOwnerAngle = (float)Math.Atan2((Owner.Pos - Floor.Player.Pos).Y, (Owner.Pos - Floor.Player.Pos).X);
                 // Over FUNNELATTACKTIME/3 frames the side slots spread from +/-0.9 radians to even
                 // 120 degree spacing; past that the factor exceeds 1 and they keep going until the
                 // next phase takes over.
-                DestPos = Floor.Player.Pos + 180f * Enemy.RotVector(xVec, temp + (0.9d * (FunnelNum - 1)) + ((float)((2d * Math.PI) * (FunnelNum - 1) / 3d) - (0.9d * (FunnelNum-1)))
+                DestPos = Floor.Player.Pos + 180f * Enemy.RotVector(xVec, playerToOwnerAngle + (0.9d * (FunnelNum - 1)) + ((float)((2d * Math.PI) * (FunnelNum - 1) / 3d) - (0.9d * (FunnelNum-1)))
                     * ((float)(Count - Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"])
                     - Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"])) / (Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"] / 3f))); 
             }
@@ -413,10 +413,10 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 + Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"])*4/3))
             {
                 SetFront();
-                float temp = (float)Math.Atan2((Owner.Pos - Floor.Player.Pos).Y, (Owner.Pos - Floor.Player.Pos).X);
+                float playerToOwnerAngle = (float)Math.Atan2((Owner.Pos - Floor.Player.Pos).Y, (Owner.Pos - Floor.Player.Pos).X);
                 // After WAIT + 4/3 TIME the evenly spaced ring orbits the player once every 2/3 of
                 // FUNNELATTACKTIME, at radius 190.
-                DestPos = Floor.Player.Pos + 190f * Enemy.RotVector(xVec, temp + (0.9d * (FunnelNum - 1)) + ((float)((2d * Math.PI) * (FunnelNum - 1) / 3d - (0.9d * (FunnelNum-1))) 
+                DestPos = Floor.Player.Pos + 190f * Enemy.RotVector(xVec, playerToOwnerAngle + (0.9d * (FunnelNum - 1)) + ((float)((2d * Math.PI) * (FunnelNum - 1) / 3d - (0.9d * (FunnelNum-1))) 
                     + (float)((2d * Math.PI) * ((float)(Count - (Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"]) 
                     + Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"])*4/3)) / (Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"]*2/3))))); 
  
