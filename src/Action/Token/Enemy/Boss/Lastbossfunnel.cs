@@ -317,7 +317,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 v.X = AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count));
                 // Vertical homing weakens near the player's height; with dif.Y 25 it reaches about
                 // 63 percent of AttackHomingY.
-                v.Y  = AttackHomingY * (1 - (float)Math.Exp(-alpha * (float)Math.Abs(dif.Y)));
+                v.Y  = AttackHomingY * (1 - (float)Math.Exp(-alpha * Math.Abs(dif.Y)));
                 if (Owner.IsFacingRight == false)
                 {
                     v.X = v.X * (-1f);
@@ -341,7 +341,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 dif = Floor.Player.Pos - Pos;
                 const float alpha = 0.04f;
                 v.X = AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count));
-                v.Y = AttackHomingY * (1 - (float)Math.Exp(-alpha * (float)Math.Abs(dif.Y - 150f + 150f * FunnelNum)));
+                v.Y = AttackHomingY * (1 - (float)Math.Exp(-alpha * Math.Abs(dif.Y - 150f + 150f * FunnelNum)));
                 if (Owner.IsFacingRight == false)
                 {
                     v.X = v.X * (-1f);
