@@ -505,10 +505,10 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             float max_speed = 35;//フラフラしてるスピードの最大値
             float move_speed = (float)(2 * Math.PI / 30) * max_speed;//水平方向のスピード
 
-            mV.X = move_speed * (float)Math.Max((float)(Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]) - Count) / Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]), 0) *
+            mV.X = move_speed * Math.Max((float)(Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]) - Count) / Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]), 0) *
                 (float)Math.Cos((2 * Math.PI / 30) * Count);
 
-            mV.Y = (float)Math.Max((float)(Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]) - Count) / (float)Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]), 0);
+            mV.Y = Math.Max((float)(Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]) - Count) / (float)Convert.ToInt32(Constants.Dict["ENEMY_ZAKU_ATTACKABLE"]), 0);
 
             V = mV;
 
