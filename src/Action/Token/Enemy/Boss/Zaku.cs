@@ -63,8 +63,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                    break;
 
                case ZakuState.Acid:
-                   Vector2 v2 = Pos;
-                   Floor.Enemies.AddLast(new ZakuAcid(Floor, v2, this, IsFacingRight));
+                   Floor.Enemies.AddLast(new ZakuAcid(Floor, Pos, this, IsFacingRight));
                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakuacid", new Vector2(0, 0)));
 
                    break;
@@ -230,8 +229,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 // below. Devided also raises the chase speed in NormalVelocity.
                 if (Life <= MaxLife * 0.6)
                 {
-                    Vector2 pos = Pos;
-                    Floor.Enemies.AddLast(new ZakuLower(Floor, pos, this, IsFacingRight));
+                    Floor.Enemies.AddLast(new ZakuLower(Floor, Pos, this, IsFacingRight));
                    
                     Sprite.DisableSprite("LOWER");
                     Devided = true;
@@ -438,8 +436,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                     // ZakuSmallAcid.
                     angle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
                 }
-                Vector2 sprayPos = Pos;
-                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, sprayPos, this, IsFacingRight, angle));
+                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, angle));
                 Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakusmallacid", new Vector2(0, 0)));
             }
             if (Count == sprayinit + 2 * interval + sprayinterval || Count == sprayinit + 3 * interval + sprayinterval || Count == sprayinit + 4 * interval + sprayinterval)
@@ -448,8 +445,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 {
                     angle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
                 }
-                Vector2 sprayPos = Pos;
-                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, sprayPos, this, IsFacingRight, angle));
+                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, angle));
                 Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakusmallacid", new Vector2(0, 0)));
             }
             if (Count == sprayinit + 4 * interval + sprayinterval * 2 || Count == sprayinit + 5 * interval + sprayinterval * 2 || Count == sprayinit + 6 * interval + sprayinterval * 2)
@@ -458,8 +454,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 {
                     angle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
                 }
-                Vector2 sprayPos = Pos;
-                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, sprayPos, this, IsFacingRight, angle));
+                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, angle));
                 Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakusmallacid", new Vector2(0, 0)));
             }
 
