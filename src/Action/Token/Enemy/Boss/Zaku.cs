@@ -37,7 +37,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
    int normaltime;
    int sprayinterval;
    int SeqDamage;
-   float angle;
+   float sprayAngle;
    Vector2 mRelativeVec = new Vector2(0);
    public Vector2 RelativeVec
    {
@@ -73,20 +73,20 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                    {
                        lasertrigger = true;
                    }
-                   Vector2 v3 = Pos;
+                   Vector2 laserPos = Pos;
                    // Atan2(X, Y) measures from the +Y axis, which matches the Sin-for-X and
                    // Cos-for-Y steps below. The aim is fixed once, on entry.
-                   Floor.Enemies.AddLast(new ZakuLaser(Floor, v3, this, (float)Math.Atan2(RelativeVec.X, RelativeVec.Y), true));
+                   Floor.Enemies.AddLast(new ZakuLaser(Floor, laserPos, this, (float)Math.Atan2(RelativeVec.X, RelativeVec.Y), true));
                    // The first segment sits 245 from Pos and the rest follow every 199, so the
                    // 20th is 245 + 19 * 199 = 4026 away.
-                   v3.X = v3.X + 245 * (float)Math.Sin(Math.Atan2(RelativeVec.X, RelativeVec.Y));
-                   v3.Y = v3.Y + 245 * (float)Math.Cos(Math.Atan2(RelativeVec.X, RelativeVec.Y));
+                   laserPos.X = laserPos.X + 245 * (float)Math.Sin(Math.Atan2(RelativeVec.X, RelativeVec.Y));
+                   laserPos.Y = laserPos.Y + 245 * (float)Math.Cos(Math.Atan2(RelativeVec.X, RelativeVec.Y));
 
                    for (int i = 0; i < 20; i++)
                    {
-                       Floor.Enemies.AddLast(new ZakuLaser(Floor, v3, this, (float)Math.Atan2(RelativeVec.X, RelativeVec.Y), false));
-                       v3.X = v3.X + 199 * (float)Math.Sin(Math.Atan2(RelativeVec.X, RelativeVec.Y));
-                       v3.Y = v3.Y + 199 * (float)Math.Cos(Math.Atan2(RelativeVec.X, RelativeVec.Y));
+                       Floor.Enemies.AddLast(new ZakuLaser(Floor, laserPos, this, (float)Math.Atan2(RelativeVec.X, RelativeVec.Y), false));
+                       laserPos.X = laserPos.X + 199 * (float)Math.Sin(Math.Atan2(RelativeVec.X, RelativeVec.Y));
+                       laserPos.Y = laserPos.Y + 199 * (float)Math.Cos(Math.Atan2(RelativeVec.X, RelativeVec.Y));
                    }
 
                    break;
@@ -434,27 +434,27 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 {
                     // Aim is read once per volley and offset by 1.57 rad before being passed to
                     // ZakuSmallAcid.
-                    angle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
+                    sprayAngle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
                 }
-                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, angle));
+                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, sprayAngle));
                 Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakusmallacid", new Vector2(0, 0)));
             }
             if (Count == sprayinit + 2 * interval + sprayinterval || Count == sprayinit + 3 * interval + sprayinterval || Count == sprayinit + 4 * interval + sprayinterval)
             {
                 if (Count == sprayinit + 2 * interval + sprayinterval)
                 {
-                    angle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
+                    sprayAngle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
                 }
-                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, angle));
+                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, sprayAngle));
                 Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakusmallacid", new Vector2(0, 0)));
             }
             if (Count == sprayinit + 4 * interval + sprayinterval * 2 || Count == sprayinit + 5 * interval + sprayinterval * 2 || Count == sprayinit + 6 * interval + sprayinterval * 2)
             {
                 if (Count == sprayinit + 4 * interval + sprayinterval * 2)
                 {
-                    angle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
+                    sprayAngle = (float)Math.Atan2(RelativeVec.Y, RelativeVec.X) + 1.57f;
                 }
-                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, angle));
+                Floor.Enemies.AddLast(new ZakuSmallAcid(Floor, Pos, this, IsFacingRight, sprayAngle));
                 Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakusmallacid", new Vector2(0, 0)));
             }
 
