@@ -180,8 +180,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
 
                     already1 = true;
 
-                    Effect.Effect zakuacidend = new Effect.Effect(Game, null, this, true, "zakuacidend", new Vector2(0));
-                    Game.Effects.AddLast(zakuacidend);
+                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakuacidend", new Vector2(0)));
                 }
 
                 smallcount++;
@@ -215,8 +214,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
 
             base.Die();
 
-            Effect.Effect zakuacidend = new Effect.Effect(Game, null, this, true, "zakuacidend", new Vector2(0));
-            Game.Effects.AddLast(zakuacidend);
+            Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakuacidend", new Vector2(0)));
 
             Sprite.DisableShape("BODY");
 
