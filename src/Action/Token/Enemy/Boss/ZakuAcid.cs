@@ -16,7 +16,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
 
         private Vector2 toplayer = new Vector2(0);
         private Vector2 mV = new Vector2(0);
-        private bool already1;
+        private bool shrinkStarted;
         private bool linear;
 
         private int count;
@@ -174,11 +174,11 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             // 95% or below.
             if ((float)Life / (float)MaxLife <= 0.95)
             {
-                if (!already1)
+                if (!shrinkStarted)
                 {
                     Sprite.StrongAddMotionQueue("smaller1", 1);
 
-                    already1 = true;
+                    shrinkStarted = true;
 
                     Game.Effects.AddLast(new Effect.Effect(Game, null, this, true, "zakuacidend", new Vector2(0)));
                 }
