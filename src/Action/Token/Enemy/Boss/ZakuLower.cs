@@ -181,11 +181,11 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         }
         private void DyingUpdate()
         {
-            float a = 15.0f;
-            float b = (float)Math.PI / 7.5f;
+            float amplitude = 15.0f;
+            float frequency = (float)Math.PI / 7.5f;
             // Sways sideways with an amplitude of 15 and a period of 15 frames while sinking 1
             // unit per frame.
-            mV.X = b * a * (float)Math.Cos(b * Count);
+            mV.X = frequency * amplitude * (float)Math.Cos(frequency * Count);
             mV.Y = 1.0f;
             V = mV;
             // Fully fades out over 240 frames, and the part is removed when alpha reaches 0.
