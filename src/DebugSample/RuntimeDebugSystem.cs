@@ -1,4 +1,3 @@
-#region NowUse
 #define DEBUG
 
 namespace DebugSample
@@ -131,4 +130,3 @@ namespace DebugSample
         void Echo(DebugCommandMessage messageType, string text);
     }
 }
-#endregion
