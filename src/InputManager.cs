@@ -176,7 +176,7 @@ namespace MissionToDepths
 			}
 			// Only the first character is used and it must be a lowercase letter; 'a' maps to
 			// Keys.A and so on. An unknown button name falls back to A.
-			return new GameKeys((Keys)(Keys.A +(key[0]-'a')), b);
+			return new GameKeys(Keys.A +(key[0]-'a'), b);
 		}
 
 		public void Update()
