@@ -125,25 +125,25 @@ namespace MissionToDepths
 			// Jump".
 			while ((line = sr.ReadLine()) != null && line != "")
 			{
-				string[] a = line.Split(' ');
-				if (a.Count() == 3)
+				string[] fields = line.Split(' ');
+				if (fields.Count() == 3)
 				{
-					switch (a[2])
+					switch (fields[2])
 					{
 						case "Jump":
-							Jump = SetKeyDefinition(a[0], a[1]);
+							Jump = SetKeyDefinition(fields[0], fields[1]);
 							break;
 
 						case "Weapon":
-							Weapon = SetKeyDefinition(a[0], a[1]);
+							Weapon = SetKeyDefinition(fields[0], fields[1]);
 							break;
 
 						case "Lock":
-							Lock = SetKeyDefinition(a[0], a[1]);
+							Lock = SetKeyDefinition(fields[0], fields[1]);
 							break;
 
 						case "Dash":
-							Dash = SetKeyDefinition(a[0], a[1]);
+							Dash = SetKeyDefinition(fields[0], fields[1]);
 							break;
 
 					}
