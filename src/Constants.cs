@@ -26,8 +26,7 @@ namespace MissionToDepths
             {
                 // Quotes are stripped, not parsed, so a quoted value holding a comma is still
                 // split.
-                var line_r = line.Replace("\"", "");
-                var args = line_r.Split(',');
+                var args = line.Replace("\"", "").Split(',');
 
                 // Rows with under two fields or no name are skipped; a non-numeric value makes
                 // Convert.ToSingle throw.
