@@ -296,8 +296,7 @@ namespace MissionToDepths.Effect
                 SceneAction scene = Game.CurrentScene as SceneAction;
                 if (scene != null)
                 {
-                    Vector2 drawbase = scene.CurrentFloor.Camera.DrawBase;
-                    drawPos = this.Pos - drawbase;
+                    drawPos = this.Pos - scene.CurrentFloor.Camera.DrawBase;
                 }
             }
             // A followed particle adds the parent's current angle here. A detached one already
