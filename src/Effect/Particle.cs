@@ -310,9 +310,8 @@ namespace MissionToDepths.Effect
         /// </summary>
         public static void LoadDefinitions()
         {
-            string[] paths = Directory.GetFiles("script/particle");
-            foreach (string x in paths)
-                LoadDefinition(x);
+            foreach (string path in Directory.GetFiles("script/particle"))
+                LoadDefinition(path);
         }
 
         private static void LoadDefinition(string path)
