@@ -112,8 +112,7 @@ namespace MissionToDepths.Effect
         {
             // The path is relative to the working directory. Every file found is parsed as XML
             // whatever its extension, and a second call throws on duplicate keys.
-            string[] files = Directory.GetFiles("script/effect");
-            foreach (string path in files)
+            foreach (string path in Directory.GetFiles("script/effect"))
                 LoadDefinition(path);
         }
 
