@@ -52,8 +52,7 @@ namespace MissionToDepths.Event {
 
 		private void LoadEventScripts() {
 			// Relative path, so this depends on the working directory. A missing folder throws.
-			string[] fileList = Directory.GetFiles( "script/event" );
-			foreach( string fileName in fileList ) {
+			foreach( string fileName in Directory.GetFiles( "script/event" ) ) {
 				if( fileName.EndsWith( ".txt" ) ) {
 					// The key is the bare file name without its extension, e.g.
 					// script\event\ch1.txt becomes "ch1". Two files with the same key make Add
