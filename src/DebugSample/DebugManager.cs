@@ -67,9 +67,7 @@ namespace DebugSample
             // colour.
             WhiteTexture = new Texture2D(GraphicsDevice, 1, 1);
 
-            Color[] whiteColor = new Color[] { Color.White };
-
-            WhiteTexture.SetData(whiteColor);
+            WhiteTexture.SetData(new Color[] { Color.White });
 
 
 
