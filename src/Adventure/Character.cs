@@ -291,12 +291,12 @@ namespace MissionToDepths.Adventure
             SpriteEffects effect = !CurrentRight ? SpriteEffects.None : SpriteEffects.FlipHorizontally;
 
             // Fade out when leaving and fade in when arriving; otherwise alpha is 1.
-            float color = IsLeaving ? 1 - Counter/(float)FadeTime : 1;
-            if (!IsLeaving) color = IsComing ? Counter/(float)FadeTime : 1;
+            float alpha = IsLeaving ? 1 - Counter/(float)FadeTime : 1;
+            if (!IsLeaving) alpha = IsComing ? Counter/(float)FadeTime : 1;
 
             // 変更後の顔
             if (CurrentFace != -1) {
-                spriteBatch.Draw(Faces[CurrentFace], pos, null, Color.White*color, 0, TextureOrigin,
+                spriteBatch.Draw(Faces[CurrentFace], pos, null, Color.White*alpha, 0, TextureOrigin,
                     scale, effect, 0);
             }
             // フェードアウトする顔
@@ -305,7 +305,7 @@ namespace MissionToDepths.Adventure
                     scale, effect, 0);
             }
             // 変更後の身体
-            spriteBatch.Draw(Bodies[CurrentBody], pos, null, Color.White*color, 0, TextureOrigin,
+            spriteBatch.Draw(Bodies[CurrentBody], pos, null, Color.White*alpha, 0, TextureOrigin,
                 scale, effect, 0);
             // フェードアウトする身体
             if (PrevBody != -1) {
