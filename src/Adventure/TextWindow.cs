@@ -84,14 +84,14 @@ namespace MissionToDepths.Adventure
             Vector2 origin = new Vector2(Windows[Suffix].Width /2 , Windows[Suffix].Height /2 );
             SpriteEffects se = Position == TextWindowPosition.Top ? SpriteEffects.FlipVertically : SpriteEffects.None;
 
-            float r = 1.0f;
+            float scale = 1.0f;
             // A fresh window grows from scale 0 to 1. A reused window grows from 0.8 to 1.
             // Example: Count 6 gives 0.4 fresh, or 0.88 reused.
-            r = IsInit ? (1.0f * Count) / MaxCount : ((1.0f - 0.8f) * Count) / MaxCount + 0.8f;
-            spriteBatch.Draw(Windows[Suffix], DrawPos, null, Color.White, 0.0f, origin, r, se, 0f);
+            scale = IsInit ? (1.0f * Count) / MaxCount : ((1.0f - 0.8f) * Count) / MaxCount + 0.8f;
+            spriteBatch.Draw(Windows[Suffix], DrawPos, null, Color.White, 0.0f, origin, scale, se, 0f);
             // A fresh window shows text from Count 12 (12 / 15 = 0.8). A reused window shows it at
             // once.
-            if (r >= 0.8)
+            if (scale >= 0.8)
             {
                 DrawText(spriteBatch);
             }
