@@ -237,13 +237,13 @@ namespace MissionToDepths.Scene
                 null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
             spriteBatch.Draw(selectL, zero - new Vector2(-15, 15) + new Vector2(510, 0) +
                 new Vector2(-(float)Math.Cos(0.15707963267948966 * LjiCount), (float)Math.Cos(0.15707963267948966 * LjiCount)) * 3,
-                null, Color.White, 1.5707963267948966f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
+                null, Color.White, MathHelper.PiOver2, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
             spriteBatch.Draw(selectL, zero - new Vector2(-15, -15) + new Vector2(510, 170) +
                 new Vector2(-(float)Math.Cos(0.15707963267948966 * LjiCount), -(float)Math.Cos(0.15707963267948966 * LjiCount)) * 3,
-                null, Color.White, 3.1415926535897931f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
+                null, Color.White, MathHelper.Pi, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
             spriteBatch.Draw(selectL, zero - new Vector2(15, -15) + new Vector2(0, 170) +
                 new Vector2((float)Math.Cos(0.15707963267948966 * LjiCount), -(float)Math.Cos(0.15707963267948966 * LjiCount)) * 3,
-                null, Color.White, -1.5707963267948966f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
+                null, Color.White, -MathHelper.PiOver2, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
             spriteBatch.End();
         }
 
