@@ -229,19 +229,19 @@ namespace MissionToDepths.Scene
 
 
             //装飾
-            Vector2 zero = new Vector2(280 - 270 * (pointingStage % 2), count2 + 185 * pointingStage);
+            Vector2 selectedPos = new Vector2(280 - 270 * (pointingStage % 2), count2 + 185 * pointingStage);
             // Four corner pieces, each rotated a further 90 degrees, wobble diagonally by up to 3
             // pixels around a 510 by 170 frame.
-            spriteBatch.Draw(selectL, zero - new Vector2(15, 15) +
+            spriteBatch.Draw(selectL, selectedPos - new Vector2(15, 15) +
                 new Vector2((float)Math.Cos(0.15707963267948966 * LjiCount), (float)Math.Cos(0.15707963267948966 * LjiCount)) * 3,
                 null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
-            spriteBatch.Draw(selectL, zero - new Vector2(-15, 15) + new Vector2(510, 0) +
+            spriteBatch.Draw(selectL, selectedPos - new Vector2(-15, 15) + new Vector2(510, 0) +
                 new Vector2(-(float)Math.Cos(0.15707963267948966 * LjiCount), (float)Math.Cos(0.15707963267948966 * LjiCount)) * 3,
                 null, Color.White, MathHelper.PiOver2, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
-            spriteBatch.Draw(selectL, zero - new Vector2(-15, -15) + new Vector2(510, 170) +
+            spriteBatch.Draw(selectL, selectedPos - new Vector2(-15, -15) + new Vector2(510, 170) +
                 new Vector2(-(float)Math.Cos(0.15707963267948966 * LjiCount), -(float)Math.Cos(0.15707963267948966 * LjiCount)) * 3,
                 null, Color.White, MathHelper.Pi, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
-            spriteBatch.Draw(selectL, zero - new Vector2(15, -15) + new Vector2(0, 170) +
+            spriteBatch.Draw(selectL, selectedPos - new Vector2(15, -15) + new Vector2(0, 170) +
                 new Vector2((float)Math.Cos(0.15707963267948966 * LjiCount), -(float)Math.Cos(0.15707963267948966 * LjiCount)) * 3,
                 null, Color.White, -MathHelper.PiOver2, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
             spriteBatch.End();
