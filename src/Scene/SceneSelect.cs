@@ -54,8 +54,8 @@ namespace MissionToDepths.Scene
             {
                 // Wraps into 0..unlockedStage. Example: unlockedStage 2, value -1 gives (-1+3)%3 =
                 // 2.
-                int temp = (value + unlockedStage + 1) % (unlockedStage + 1);
-                if (mPointingStage != temp)
+                int wrapped = (value + unlockedStage + 1) % (unlockedStage + 1);
+                if (mPointingStage != wrapped)
                 {
                     // Moving the cursor restarts the background cycle and the wobble and plays the
                     // cursor sound; setting the same value does neither.
@@ -63,7 +63,7 @@ namespace MissionToDepths.Scene
                     LjiCount = 0;
                     this.Game.SoundManager.PlaySE("selectCursor");
                 }
-                mPointingStage = temp;
+                mPointingStage = wrapped;
             }
         }
         int BgCount
