@@ -71,7 +71,7 @@ namespace MissionToDepths.Scene
 
 
 
-        new public void MoveToTitle()
+        public void MoveToTitle()
         {
             NextScene = new SceneTitle(Game);
             Game.Light.SetOrder(0f, 30, null);
