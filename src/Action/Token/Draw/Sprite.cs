@@ -86,7 +86,7 @@ namespace MissionToDepths.Action.Token.Draw
 			}
 		}
 
-		private int CurretnLoopNum
+		private int CurrentLoopNum
 		{
 			get
 			{
@@ -117,7 +117,7 @@ namespace MissionToDepths.Action.Token.Draw
 			}
 		}
 
-		private int CurretnLoopNumAnime
+		private int CurrentLoopNumAnime
 		{
 			get
 			{
@@ -448,7 +448,7 @@ namespace MissionToDepths.Action.Token.Draw
 			}
 			// A looping motion (-1) restarts its counter after one full cycle and never advances
 			// the queue.
-			if(CurrentMotionQueue.Value.LoopNum == -1 && CurretnLoopNum == 1)
+			if(CurrentMotionQueue.Value.LoopNum == -1 && CurrentLoopNum == 1)
 			{
 				MotionCounter = 0;
 				return;
@@ -456,7 +456,7 @@ namespace MissionToDepths.Action.Token.Draw
 
 			// After LoopNum cycles the motion is finished. It holds its last pose unless another
 			// motion is queued.
-			if(CurretnLoopNum == CurrentMotionQueue.Value.LoopNum)
+			if(CurrentLoopNum == CurrentMotionQueue.Value.LoopNum)
 			{
 				IsMotionFinished = true;
 
@@ -605,12 +605,12 @@ namespace MissionToDepths.Action.Token.Draw
 
 			// A looping animation (-1) restarts after one cycle. A finite one stops on its last
 			// count until something else is queued.
-			if(CurrentAnimeQueue.Value.LoopNum == -1 && CurretnLoopNumAnime == 1)
+			if(CurrentAnimeQueue.Value.LoopNum == -1 && CurrentLoopNumAnime == 1)
 			{
 				AnimeCounter = 0;
 				return;
 			}
-			if(CurretnLoopNumAnime == CurrentAnimeQueue.Value.LoopNum)
+			if(CurrentLoopNumAnime == CurrentAnimeQueue.Value.LoopNum)
 			{
 				if(AnimeQueues.Count > 0)
 				{
