@@ -24,7 +24,7 @@ namespace MissionToDepths.Action
         {
             UpdateDisabled = true;
         }
-        public void EnabaleUpdate()
+        public void EnableUpdate()
         {
             UpdateDisabled = false;
         }
