@@ -1056,7 +1056,7 @@ namespace MissionToDepths.Action
                     // A ceiling push moves the walker's head, at Pos plus Rect.Y, onto the
                     // crossing point on the plate.
                     walker.Push((plate.Start + s * plate.Orientation * plate.Length)
-                        - (walker.Pos + new Vector2(0, (float)walker.Rect.Y)), plate);
+                        - (walker.Pos + new Vector2(0, walker.Rect.Y)), plate);
                 }
             }
         }

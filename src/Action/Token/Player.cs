@@ -517,7 +517,7 @@ namespace MissionToDepths.Action.Token
                     Game.SoundManager.PlaySE("shotSnipe");
                     Floor.DropFactory.CreateDrop(DropType.Snipe, this.Pos + startPos, dropV * dir, accelTime, this);
 
-                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "snipeshock", startPos, (float)Math.Atan2((double)dir.Y, (double)dir.X)));
+                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "snipeshock", startPos, (float)Math.Atan2(dir.Y, dir.X)));
 
                     AttackIntervalTimer = (int)Constants.Dict["DROP_SNIPE_INTERVAL"];
                     break;
@@ -538,7 +538,7 @@ namespace MissionToDepths.Action.Token
                     Game.SoundManager.PlaySE("shotGrenadeShot");
                     Floor.DropFactory.CreateDrop(DropType.Grenade, this.Pos + startPos, dropV * dir, accelTime, this);
 
-                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "grenadeshock", startPos, (float)Math.Atan2((double)dir.Y, (double)dir.X)));
+                    Game.Effects.AddLast(new Effect.Effect(Game, null, this, false, "grenadeshock", startPos, (float)Math.Atan2(dir.Y, dir.X)));
 
                     // The recoil pushes the player opposite to the aim at 3 times the unit vector,
                     // unless the player is on a plate.
@@ -847,13 +847,13 @@ namespace MissionToDepths.Action.Token
                 // because the flipped texture is not symmetric. The flipped arm already points
                 // left, so facing left it turns by the aim angle less a half turn.
                 spriteBatch.Draw(playerArm, Pos - this.Floor.Camera.DrawBase, null, Color.White,
-                          (float)Math.Atan2((double)armDirection.Y, (double)armDirection.X) - (IsFacingRight ? 0 : (float)Math.PI),
+                          (float)Math.Atan2(armDirection.Y, armDirection.X) - (IsFacingRight ? 0 : (float)Math.PI),
                           centerPos,
                           1.0f, effect, 0.0f);
                 if (ShotType == ShotType.Snipe)
                 {
                     float spaceSa = 30f;
-                    float theta = (float)Math.Atan2((double)armDirection.Y, (double)armDirection.X);
+                    float theta = (float)Math.Atan2(armDirection.Y, armDirection.X);
                     centerPos = new Vector2(10, 10);
                     Vector2 startpos = IsFacingRight ? new Vector2(55, -16) : new Vector2(-55, -16);
                     // The same mirrored muzzle math as CreateDrop keeps the guide line starting
@@ -865,7 +865,7 @@ namespace MissionToDepths.Action.Token
                     for (int i = 0; i < 1000 / spaceSa; i++)
                     {
                         spriteBatch.Draw(snipeGuide, 
-                            Pos + startpos - this.Floor.Camera.DrawBase + armDirection * spaceSa * ((float)i + 0.5f),
+                            Pos + startpos - this.Floor.Camera.DrawBase + armDirection * spaceSa * (i + 0.5f),
                             null, Color.White * 0.3f, theta, centerPos,
                             1.0f, effect, 0.0f);
 

@@ -45,7 +45,7 @@ namespace MissionToDepths.Action.Token.Enemy
             Sprite.StrongAddMotionQueue("stay", -1);
             // Launched along Vec, facing its direction of travel.
             Jump(Vec);
-            Angle = (float)Math.Atan2((double)Vec.Y, (double)Vec.X);//タテ、ヨコ
+            Angle = (float)Math.Atan2(Vec.Y, Vec.X);//タテ、ヨコ
         }
 
 
@@ -60,7 +60,7 @@ namespace MissionToDepths.Action.Token.Enemy
                 Remove();
             }
             // The sprite faces the current velocity so it turns as it falls.
-            Angle = (float)Math.Atan2((double)V.Y, (double)V.X);//タテ、ヨコ
+            Angle = (float)Math.Atan2(V.Y, V.X);//タテ、ヨコ
             base.Update();
         }
 

@@ -133,7 +133,7 @@ namespace MissionToDepths.Action.Token.Enemy
                 // Position is set directly rather than through V, so the swing is always centred
                 // on DefaultPos. With T = 90 and amplitude 100, y runs from +100 to -100 around
                 // the spawn.
-                Sin = (float)Math.Sin(SinTimer * 2.0f * Math.PI / (float)T);
+                Sin = (float)Math.Sin(SinTimer * 2.0f * Math.PI / T);
 
                 SinPos.X = DefaultPos.X + AbsVector.X * Sin;
                 SinPos.Y = DefaultPos.Y + AbsVector.Y * Sin;

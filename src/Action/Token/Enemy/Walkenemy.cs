@@ -357,7 +357,7 @@ namespace MissionToDepths.Action.Token.Enemy
             // A screen centre of camera base plus (400, 300) assumes an 800x600 view. Inside a
             // 600x450 half-extent box around it, the walker is never removed by this check.
             Vector2 screenCenter = Floor.Camera.DrawBase + new Vector2(400, 300);
-            Vector2 EnemyPos = Pos + new Vector2(Rect.Center.X, (float)Rect.Center.Y);
+            Vector2 EnemyPos = Pos + new Vector2(Rect.Center.X, Rect.Center.Y);
 
             if (Math.Abs((screenCenter - EnemyPos).X) < 600+Rect.Width/2 && Math.Abs((screenCenter - EnemyPos).Y) < 450+Rect.Height/2)
             {

@@ -314,7 +314,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 const float alpha = 0.04f;
                 // The forward push rises toward AttackMaxSpeed as 1 - exp(-0.04*Count); at Count
                 // 25 that is about 63 percent.
-                v.X = AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count));
+                v.X = AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * Count));
                 // Vertical homing weakens near the player's height; with dif.Y 25 it reaches about
                 // 63 percent of AttackHomingY.
                 v.Y  = AttackHomingY * (1 - (float)Math.Exp(-alpha * Math.Abs(dif.Y)));
@@ -340,7 +340,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 Vector2 dif = new Vector2(0f);
                 dif = Floor.Player.Pos - Pos;
                 const float alpha = 0.04f;
-                v.X = AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count));
+                v.X = AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * Count));
                 v.Y = AttackHomingY * (1 - (float)Math.Exp(-alpha * Math.Abs(dif.Y - 150f + 150f * FunnelNum)));
                 if (Owner.IsFacingRight == false)
                 {
@@ -377,8 +377,8 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 Vector2 nextDestPosVec = new Vector2(0f);
                 nextDestPosVec = Enemy.RotVector(xVec, ownerToPlayerAngle);
                 const float alpha = 0.04f;
-                nextDestPosVec.X = nextDestPosVec.X * (AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count)));
-                nextDestPosVec.Y = nextDestPosVec.Y * (AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * (float)Count)));
+                nextDestPosVec.X = nextDestPosVec.X * (AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * Count)));
+                nextDestPosVec.Y = nextDestPosVec.Y * (AttackMaxSpeed * (1 - (float)Math.Exp(-alpha * Count)));
                 DestPos += nextDestPosVec;
             }
         }
@@ -403,7 +403,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 // 120 degree spacing; past that the factor exceeds 1 and they keep going until the
                 // next phase takes over.
                 DestPos = Floor.Player.Pos + 180f * Enemy.RotVector(xVec, playerToOwnerAngle + (0.9d * (FunnelNum - 1)) + ((float)((2d * Math.PI) * (FunnelNum - 1) / 3d) - (0.9d * (FunnelNum-1)))
-                    * ((float)(Count - Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"])
+                    * ((Count - Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"])
                     - Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"])) / (Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"] / 3f))); 
             }
             if (Count == Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"])
@@ -417,7 +417,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
                 // After WAIT + 4/3 TIME the evenly spaced ring orbits the player once every 2/3 of
                 // FUNNELATTACKTIME, at radius 190.
                 DestPos = Floor.Player.Pos + 190f * Enemy.RotVector(xVec, playerToOwnerAngle + (0.9d * (FunnelNum - 1)) + ((float)((2d * Math.PI) * (FunnelNum - 1) / 3d - (0.9d * (FunnelNum-1))) 
-                    + (float)((2d * Math.PI) * ((float)(Count - (Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"]) 
+                    + (float)((2d * Math.PI) * ((Count - (Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKWAIT"]) 
                     + Convert.ToInt32(Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"])*4/3)) / (Constants.Dict["ENEMY_LASTBOSS_FUNNELATTACKTIME"]*2/3))))); 
  
                     //近すぎて速度0になってたから、ちょっと離してみた
@@ -467,7 +467,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
         private void SetToAngle()
         {
             //ラストボスの回転に合わせて回る
-            Angle = (float)Math.Atan2((double)DestAngleVec.Y, (double)DestAngleVec.X);//タテ、ヨコ
+            Angle = (float)Math.Atan2(DestAngleVec.Y, DestAngleVec.X);//タテ、ヨコ
         }
         private void SetFront()
         {

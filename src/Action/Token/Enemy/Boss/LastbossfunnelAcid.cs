@@ -44,7 +44,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             toplayer = Floor.Player.Pos - this.Pos;
             // Angle uses the facing-up convention, so about a quarter turn (1.57) is added to the
             // Atan2 result.
-            Angle = (float)Math.Atan2((double)toplayer.Y, (double)toplayer.X) + 1.57f;
+            Angle = (float)Math.Atan2(toplayer.Y, toplayer.X) + 1.57f;
 
             speed = Constants.Dict["ENEMY_LASTBOSS_FUNNELACIDSPEED"];
 
@@ -68,7 +68,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             Owner = null;
             Alpha = 0;
             toplayer = Floor.Player.Pos - this.Pos;
-            Angle = (float)Math.Atan2((double)toplayer.Y, (double)toplayer.X) + 1.57f;
+            Angle = (float)Math.Atan2(toplayer.Y, toplayer.X) + 1.57f;
 
             speed = Constants.Dict["ENEMY_LASTBOSS_FUNNELACIDSPEED"];
 

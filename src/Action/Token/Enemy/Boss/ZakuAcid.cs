@@ -88,7 +88,7 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             if (count <= lounchtime)
             {
                 // Alpha rises by 1/100 each frame, reaching 1 at count 100.
-                Alpha += 1f / (float)lounchtime;
+                Alpha += 1f / lounchtime;
             }
 
             if (count == lounchtime)
@@ -152,8 +152,8 @@ namespace MissionToDepths.Action.Token.Enemy.Boss
             {
                 // Speed scales from 25% of zakuacidspeed at 0 life up to 100% at full life; at
                 // half life it is 62.5%.
-                mV.X = (float)Math.Sin(Angle) * (zakuacidspeed * 0.25f + zakuacidspeed * 0.75f * (float)Life / (float)MaxLife);
-                mV.Y = -(float)Math.Cos(Angle) * (zakuacidspeed * 0.25f + zakuacidspeed * 0.75f * (float)Life / (float)MaxLife);
+                mV.X = (float)Math.Sin(Angle) * (zakuacidspeed * 0.25f + zakuacidspeed * 0.75f * Life / MaxLife);
+                mV.Y = -(float)Math.Cos(Angle) * (zakuacidspeed * 0.25f + zakuacidspeed * 0.75f * Life / MaxLife);
 
                 V = mV;
             }
