@@ -55,7 +55,7 @@ namespace MissionToDepths
 
 		// debug
 		DebugSample.DebugManager debugManager;
-		public DebugSample.TimeRuler timerRuler;
+		public DebugSample.TimeRuler timeRuler;
 
 		#endregion description
 
@@ -140,12 +140,12 @@ namespace MissionToDepths
 			debugManager=new DebugSample.DebugManager(this);
 			Components.Add(debugManager);
 
-			timerRuler=new DebugSample.TimeRuler(this);
-			Components.Add(timerRuler);
+			timeRuler=new DebugSample.TimeRuler(this);
+			Components.Add(timeRuler);
 			// The time ruler is still created and still marks every frame in release mode, so the
 			// BeginMark and EndMark calls in Update and Draw stay valid; only its display is
 			// hidden.
-			if(!IsDebugMode){timerRuler.Visible=false;}
+			if(!IsDebugMode){timeRuler.Visible=false;}
 			
 			// スクリプトの読み込み
 			Effect.Particle.LoadDefinitions();
@@ -220,8 +220,8 @@ namespace MissionToDepths
 		{
 			// debug
 			#region description
-			timerRuler.StartFrame();
-			timerRuler.BeginMark("Effect",Color.Yellow);
+			timeRuler.StartFrame();
+			timeRuler.BeginMark("Effect",Color.Yellow);
 
 			#endregion description
 
@@ -256,8 +256,8 @@ namespace MissionToDepths
 				while(CreateEffects.Count>0){Effects.AddLast(CreateEffects.Dequeue());}
 			}
 			#region description
-			timerRuler.EndMark("Effect");
-			timerRuler.BeginMark("Scene",Color.Blue);
+			timeRuler.EndMark("Effect");
+			timeRuler.BeginMark("Scene",Color.Blue);
 			#endregion description
 
 			// シーンの更新、必要な場合は切り替え
@@ -278,7 +278,7 @@ namespace MissionToDepths
 			base.Update(gameTime);
 
 			#region description
-			timerRuler.EndMark("Scene");
+			timeRuler.EndMark("Scene");
 			#endregion description
 		}
 
@@ -293,7 +293,7 @@ namespace MissionToDepths
 		protected override void Draw(GameTime gameTime)
 		{
 			#region description
-			timerRuler.BeginMark("Draw",Color.Green);
+			timeRuler.BeginMark("Draw",Color.Green);
 			#endregion description
 
 			GraphicsDevice.Clear(Color.Black);
@@ -335,7 +335,7 @@ namespace MissionToDepths
 			base.Draw(gameTime);
 
 			#region description
-			timerRuler.EndMark("Draw");
+			timeRuler.EndMark("Draw");
 			#endregion description
 		}
 

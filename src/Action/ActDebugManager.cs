@@ -231,8 +231,8 @@ namespace MissionToDepths.Action
                     // E flips the debug text and the timer ruler together; each is flipped
                     // independently, so if they ever differ they stay opposite.
                     VisibleText = !VisibleText;
-                    Scene.Game.timerRuler.Visible = !Scene.Game.timerRuler.Visible;
-                    Scene.Game.timerRuler.Enabled = !Scene.Game.timerRuler.Enabled;
+                    Scene.Game.timeRuler.Visible = !Scene.Game.timeRuler.Visible;
+                    Scene.Game.timeRuler.Enabled = !Scene.Game.timeRuler.Enabled;
                 }
 
                 // Rキー押したらダメージ判定なしフラグを反転
